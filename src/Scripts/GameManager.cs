@@ -171,7 +171,7 @@ public class GameManager : MonoBehaviour {
 		if(GameGlobal.playersCount == 2) {
 			CheckSequence(player2);
 		}
-		if(GameType.Endless != GameGlobal.gameType && GameGlobal.GetPlayersDistance() >= GameTypeUtil.GetGoal(GameGlobal.gameType)) {
+		if(GameType.Origin != GameGlobal.gameType && GameGlobal.GetPlayersDistance() >= GameTypeUtil.GetGoal(GameGlobal.gameType)) {
 			var playerCount2 = GameGlobal.playersCount == 2;
 			Achievement achievement;
 			if(AchievementUtil.TryGet(GameGlobal.gameType, playerCount2, out achievement)) {
@@ -188,14 +188,14 @@ public class GameManager : MonoBehaviour {
 				}
 			}
 			if(hasCompletedAll) {
-				AchievementManager.UnlockAchievement(playerCount2 ? Achievement.GameType2PAll : Achievement.GameType1PAll);
+				AchievementManager.UnlockAchievement(playerCount2 ? Achievement.CHALLENGE_ALL_2P : Achievement.CHALLENGE_ALL);
 			}
 		}
 		if(GameGlobal.GetPlayersDistance() >= 21097) {
-			AchievementManager.UnlockAchievement(GameGlobal.playersCount == 2 ? Achievement.GameGoalEarth2P : Achievement.GameGoalEarth);
+			AchievementManager.UnlockAchievement(GameGlobal.playersCount == 2 ? Achievement.RUN_HALFMARATHON_2P : Achievement.RUN_HALFMARATHON);
 		}
 		if(GameGlobal.GetPlayersDistance() >= 42195) {
-			AchievementManager.UnlockAchievement(GameGlobal.playersCount == 2 ? Achievement.GameGoalMoon2P : Achievement.GameGoalMoon);
+			AchievementManager.UnlockAchievement(GameGlobal.playersCount == 2 ? Achievement.RUN_MARATHON_2P : Achievement.RUN_MARATHON);
 		}
 	}
 	

@@ -1,0 +1,12 @@
+public enum GameType
+{
+    Origin,
+    Windows,
+    Bombs,
+    Pure,
+    Legs,
+    Collapse,
+    Invisible,
+    Fast,
+    Obstacles
+}

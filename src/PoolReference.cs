@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public interface PoolReference {
+
+	Transform transform {
+		get;
+	}
+
+	void ReturnToPool();
+}
