@@ -53,8 +53,8 @@ static class Scene
 
 		GameObstacle obstacle = Prefab<GameObstacle>("Obstacle");
 		obstacle.gameObject.layer = LayerMask.NameToLayer("Obstacle");
-		obstacle.modelPrefab = Model("obstacle", 16, 16);
-		obstacle.modelPrefab.origin = new Vector2(0, 16);
+		obstacle.modelPrefab = Model("obstacle", 16, 8);
+		obstacle.modelPrefab.origin = new Vector2(0, 8);
 		obstacle.boxCollider = obstacle.gameObject.AddComponent<BoxCollider2D>();
 		obstacle.collisionSounds = new AudioClip[] { Clip("obstacle hit") };
 
@@ -472,8 +472,8 @@ static class Scene
 		GameObject gameObject = Node(name, world);
 		gameObject.layer = LayerMask.NameToLayer("Player");
 		BoxCollider2D box = gameObject.AddComponent<BoxCollider2D>();
-		box.size = new Vector2(16, 32);
-		box.center = new Vector2(8, -16);
+		box.size = new Vector2(12, 24);
+		box.center = new Vector2(6, -12);
 		GamePlayer player = gameObject.AddComponent<GamePlayer>();
 		player.animator = gameObject.AddComponent<Animator>();
 		player.classicFrames = Frames("Classic", gameObject.transform);
@@ -487,11 +487,11 @@ static class Scene
 		player.hdMaleWhite = new Material("hd male white");
 		player.hdFemaleBlack = new Material("hd female black");
 		player.hdFemaleWhite = new Material("hd female white");
-		player.stepSoundsNormal = new AudioClip[] { Clip("step", 0.1f) };
-		player.stepSoundsCrane = new AudioClip[] { Clip("crane step", 0.1f) };
-		player.jumpSounds = new AudioClip[] { Clip("jump") };
-		player.tumbleSound = Clip("tumble");
-		player.hitWallSound = Clip("hit wall");
+		player.stepSoundsNormal = new AudioClip[] { Clip(name + " step", 0.1f) };
+		player.stepSoundsCrane = new AudioClip[] { Clip(name + " crane step", 0.1f) };
+		player.jumpSounds = new AudioClip[] { Clip(name + " jump") };
+		player.tumbleSound = Clip(name + " tumble");
+		player.hitWallSound = Clip(name + " hit wall");
 		gameObject.SetActive(false);
 		return player;
 	}

@@ -357,7 +357,7 @@ namespace UnityEngine
 
 		public static float value
 		{
-			get { return (float)(generator.Next(0, 1 << 24 + 1) / (double)(1 << 24)); }
+			get { return (float)(generator.Next(0, (1 << 24) + 1) / (double)(1 << 24)); }
 		}
 	}
 }
