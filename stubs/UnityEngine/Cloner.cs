@@ -98,7 +98,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo field in t.GetFields(InstanceFields))
 				{
-					if (field.IsInitOnly || field.IsLiteral || field.IsNotSerialized ||
+					if (field.IsInitOnly || field.IsLiteral || field.IsDefined(typeof(NonSerializedAttribute), false) ||
 						typeof(Delegate).IsAssignableFrom(field.FieldType) ||
 						!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)))
 					{
@@ -156,7 +156,7 @@ namespace UnityEngine
 				}
 				return list;
 			}
-			if (type.IsSerializable && !(value is Delegate) && !(value is IEnumerable))
+			if (type.IsDefined(typeof(SerializableAttribute), false) && !(value is Delegate) && !(value is IEnumerable))
 			{
 				object copy = type.GetConstructor(InstanceFields & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null ?
 					Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
