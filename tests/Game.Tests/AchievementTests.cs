@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Xunit;
 
@@ -65,5 +66,23 @@ public class AchievementTests : IDisposable
 		Assert.True(Achievement.CHALLENGE_FAST_2P.IsUnlocked());
 		Assert.False(Achievement.CHALLENGE_FAST.IsUnlocked());
 		Assert.Empty(requested);
+	}
+
+	[Fact]
+	public void WithoutSteamSocialManagerCompletesUnlocksUnsuccessfully()
+	{
+		List<Achievement> unlocked = new List<Achievement>();
+		AchievementManager.OnAchievementUnlocked onUnlocked = (achievement, popup) => unlocked.Add(achievement);
+		AchievementManager.onAchievementUnlocked += onUnlocked;
+		SocialManager social = new GameObject("social").AddComponent<SocialManager>();
+
+		AchievementManager.UnlockAchievement(Achievement.ENTERHALLWAY);
+		AchievementManager.onAchievementUnlocked -= onUnlocked;
+		social.gameObject.SetActive(false);
+		EngineHost.Quit();
+
+		Assert.Equal(new[] { Achievement.ENTERHALLWAY }, requested);
+		Assert.False(Achievement.ENTERHALLWAY.IsUnlocked());
+		Assert.Empty(unlocked);
 	}
 }
