@@ -240,8 +240,7 @@ static class Scene
 		title.menuCity = city;
 
 		city.map = Node("Map", city.transform);
-		Tween(city.map, 1, new Vector3(0, -720, 0), Vector3.zero);
-		Tween(city.map, 2, Vector3.zero, new Vector3(0, -720, 0));
+		SlideInAndOut(city.map, new Vector3(0, -720, 0));
 		city.gameTypeNameLabel = Label("GameTypeName", city.transform, string.Empty);
 		city.gameTypeGoalLabel = Label("GameTypeGoal", city.transform, string.Empty);
 		city.gameTypeGoalIcon = Sprite("GoalIcon", city.transform);
@@ -299,8 +298,7 @@ static class Scene
 		}
 
 		pause.pausedGraphic = Sprite("Paused", pause.transform);
-		Tween(pause.pausedGraphic.gameObject, 1, new Vector3(0, 720, 0), Vector3.zero);
-		Tween(pause.pausedGraphic.gameObject, 2, Vector3.zero, new Vector3(0, 720, 0));
+		SlideInAndOut(pause.pausedGraphic.gameObject, new Vector3(0, 720, 0));
 		pause.buttonDefault = Button("Resume", pause, "OnResumeButton");
 		Button("Quit", pause, "OnQuitButton");
 		Button("PauseAchievements", pause, "OnAchievementsButton");
@@ -311,12 +309,10 @@ static class Scene
 		pause.menuLeaderboards = leaderboards;
 
 		gameOver.epitaphBackground = Sprite("EpitaphBackground", gameOver.transform);
-		Tween(gameOver.epitaphBackground.gameObject, 1, new Vector3(0, -720, 0), Vector3.zero);
-		Tween(gameOver.epitaphBackground.gameObject, 2, Vector3.zero, new Vector3(0, -720, 0));
+		SlideInAndOut(gameOver.epitaphBackground.gameObject, new Vector3(0, -720, 0));
 		gameOver.epitaphLabel = Label("Epitaph", gameOver.epitaphBackground.transform, string.Empty);
 		gameOver.gameOverContent = Node("Content", gameOver.transform).AddComponent<UIWidget>();
-		Tween(gameOver.gameOverContent.gameObject, 1, new Vector3(0, 720, 0), Vector3.zero);
-		Tween(gameOver.gameOverContent.gameObject, 2, Vector3.zero, new Vector3(0, 720, 0));
+		SlideInAndOut(gameOver.gameOverContent.gameObject, new Vector3(0, 720, 0));
 		gameOver.gameOver = Sprite("GameOver", gameOver.gameOverContent.transform);
 		gameOver.buttonDefault = Button("Retry", gameOver, "OnRetryButton");
 		Button("GameOverQuit", gameOver, "OnQuitButton");
@@ -454,6 +450,13 @@ static class Scene
 		sprite.width = 60;
 		sprite.height = 60;
 		return sprite;
+	}
+
+	// A menu part that slides in from away (group 1) and back out to it (group 2)
+	static void SlideInAndOut(GameObject gameObject, Vector3 away)
+	{
+		Tween(gameObject, 1, away, Vector3.zero);
+		Tween(gameObject, 2, Vector3.zero, away);
 	}
 
 	static UITweener Tween(GameObject gameObject, int group, Vector3 from, Vector3 to)

@@ -110,11 +110,6 @@ namespace Steamworks
 			return new CallResult<T>(func);
 		}
 
-		public SteamAPICall_t Handle
-		{
-			get { return m_hAPICall; }
-		}
-
 		public void Set(SteamAPICall_t hAPICall, APIDispatchDelegate func = null)
 		{
 			if (func != null)

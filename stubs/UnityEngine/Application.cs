@@ -11,8 +11,6 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
 		IPhonePlayer = 8,
 		Android = 11,
 		LinuxPlayer = 13,
@@ -148,15 +146,11 @@ namespace UnityEngine
 		}
 	}
 
+	// An image (the cursor's); nothing is drawn here
 	public class Texture2D : Object
 	{
-		public int width { get; private set; }
-		public int height { get; private set; }
-
 		public Texture2D(int width, int height)
 		{
-			this.width = width;
-			this.height = height;
 		}
 	}
 
@@ -201,7 +195,6 @@ namespace UnityEngine
 	{
 		public static int width { get; internal set; }
 		public static int height { get; internal set; }
-		public static bool fullScreen { get; private set; }
 
 		static Screen()
 		{
@@ -220,18 +213,17 @@ namespace UnityEngine
 			}
 		}
 
+		// The window (or the display, fullscreen) takes that size
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
 			Screen.width = width;
 			Screen.height = height;
-			fullScreen = fullscreen;
 		}
 	}
 
 	public enum CursorMode
 	{
 		Auto,
-		ForceSoftware,
 	}
 
 	// Nothing is drawn here: the cursor is only kept

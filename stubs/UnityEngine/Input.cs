@@ -112,8 +112,6 @@ namespace UnityEngine
 		Began,
 		Moved,
 		Stationary,
-		Ended,
-		Canceled,
 	}
 
 	public struct Touch
@@ -124,12 +122,8 @@ namespace UnityEngine
 
 	public enum EventType
 	{
-		MouseDown = 0,
-		MouseUp = 1,
 		KeyDown = 4,
-		KeyUp = 5,
 		Repaint = 7,
-		Layout = 8,
 	}
 
 	public class Event

@@ -45,11 +45,6 @@ namespace UnityEngine
 			return base.GetHashCode();
 		}
 
-		public override string ToString()
-		{
-			return name;
-		}
-
 		public static Object Instantiate(Object original)
 		{
 			return Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity);
@@ -139,8 +134,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return transformValue; } }
-
-		public GameObject gameObject { get { return this; } }
 
 		public int layer
 		{
@@ -235,11 +228,6 @@ namespace UnityEngine
 				}
 			}
 			return found.ToArray();
-		}
-
-		public T[] GetComponentsInChildren<T>()
-		{
-			return GetComponentsInChildren<T>(false);
 		}
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
