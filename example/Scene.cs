@@ -353,9 +353,9 @@ static class Scene
 		options.audioOptionsButton = Button("Audio", options.optionsPanel, null);
 		options.graphicsOptionsButton = Button("Graphics", options.optionsPanel, null);
 		options.inputOptionsButton = Button("Input", options.optionsPanel, null);
-		options.hdLabel = Label("HDLabel", options.optionsPanel.transform, "HD");
+		options.hdLabel = Label("HDLabel", options.optionsPanel.transform, "@options_hd");
 		options.hdToggle = Sprite("HD", options.optionsPanel.transform).gameObject.AddComponent<UIToggle>();
-		options.vibrationLabel = Label("VibrationLabel", options.optionsPanel.transform, "Vibration");
+		options.vibrationLabel = Label("VibrationLabel", options.optionsPanel.transform, "@options_vibration");
 		options.vibrationToggle = Sprite("OptionsVibration", options.optionsPanel.transform).gameObject.AddComponent<UIToggle>();
 		options.backButton = Button("OptionsBack", options, "OnBackPressed");
 		Tween(options.backButton.gameObject, 1, new Vector3(0, -720, 0), Vector3.zero);
@@ -375,7 +375,7 @@ static class Scene
 		graphics.background = Sprite("GraphicsBackground", graphics.transform).gameObject;
 		graphics.antiAliasingButton = Button("AntiAliasing", graphics, null);
 		Label("AntiAliasingLevel", graphics.antiAliasingButton.transform, string.Empty);
-		graphics.fullscreenLabel = Label("FullscreenLabel", graphics.transform, "Fullscreen");
+		graphics.fullscreenLabel = Label("FullscreenLabel", graphics.transform, "@options_fullscreen");
 		graphics.fullscreenToggle = Sprite("Fullscreen", graphics.transform).gameObject.AddComponent<UIToggle>();
 		UIButton mode = Button("GraphicsMode", graphics, null);
 		mode.gameObject.AddComponent<MenuButtonGraphicsMode>().label = Label("GraphicsModeLabel", mode.transform, string.Empty);
@@ -409,7 +409,7 @@ static class Scene
 		leaderboards.localToggle = Tab("Local", leaderboards);
 		leaderboards.friendsToggle = Tab("Friends", leaderboards);
 		leaderboards.globalToggle = Tab("Global", leaderboards);
-		leaderboards.loading = Label("Loading", leaderboards.transform, "Loading...");
+		leaderboards.loading = Label("Loading", leaderboards.transform, "@score_loading");
 		Button("LeaderboardsBack", leaderboards, "OnBackPressed");
 	}
 

@@ -201,8 +201,9 @@ public class MenuJobTests
 		{
 			GameProcess game = new GameProcess();
 			game.language = language;
-			List<string> screens = game.Run(GameProcess.ToCity + "click Legs\nscreen\n");
+			List<string> screens = game.Run(GameProcess.ToCity + "click Legs\nscreen\nclick Options\nwait 30\nclick Graphics\nwait 5\nscreen\n");
 			Assert.Equal("Legs", GameProcess.Label(screens[0], "GameTypeName"));
+			Assert.Equal("Fullscreen", GameProcess.Label(screens[1], "FullscreenLabel"));
 		}
 	}
 }
