@@ -20,7 +20,7 @@ static class Program
 		{
 			int comment = line.IndexOf('#');
 			string[] words = (comment >= 0 ? line.Substring(0, comment) : line).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-			if (words.Length > 0 && !Run(words))
+			if (words.Length > 0 && !TryRun(words))
 			{
 				Console.WriteLine("error: cannot run '" + line.Trim() + "'");
 			}
@@ -28,6 +28,22 @@ static class Program
 		// Quits as Unity does: OnDisable and OnDestroy everywhere, so Main.OnDestroy saves
 		EngineHost.Quit();
 		return 0;
+	}
+
+	static bool TryRun(string[] words)
+	{
+		try
+		{
+			return Run(words);
+		}
+		catch (FormatException)
+		{
+			return false;
+		}
+		catch (OverflowException)
+		{
+			return false;
+		}
 	}
 
 	static bool Run(string[] words)
