@@ -275,9 +275,7 @@ static class Scene
 		}
 		city.buttonDefault = play;
 		Button("About", city, "OnAboutButton");
-		Button("Achievements", city, "OnAchievementsButton");
-		Button("Options", city, "OnOptionsButton");
-		Button("Leaderboards", city, "OnLeaderboardsButton");
+		SubMenuButtons(string.Empty, city);
 		city.menuAbout = about;
 		city.menuAchievements = achievements;
 		city.menuOptions = options;
@@ -301,9 +299,7 @@ static class Scene
 		SlideInAndOut(pause.pausedGraphic.gameObject, new Vector3(0, 720, 0));
 		pause.buttonDefault = Button("Resume", pause, "OnResumeButton");
 		Button("Quit", pause, "OnQuitButton");
-		Button("PauseAchievements", pause, "OnAchievementsButton");
-		Button("PauseOptions", pause, "OnOptionsButton");
-		Button("PauseLeaderboards", pause, "OnLeaderboardsButton");
+		SubMenuButtons("Pause", pause);
 		pause.menuAchievements = achievements;
 		pause.menuOptions = options;
 		pause.menuLeaderboards = leaderboards;
@@ -316,9 +312,7 @@ static class Scene
 		gameOver.gameOver = Sprite("GameOver", gameOver.gameOverContent.transform);
 		gameOver.buttonDefault = Button("Retry", gameOver, "OnRetryButton");
 		Button("GameOverQuit", gameOver, "OnQuitButton");
-		Button("GameOverAchievements", gameOver, "OnAchievementsButton");
-		Button("GameOverOptions", gameOver, "OnOptionsButton");
-		Button("GameOverLeaderboards", gameOver, "OnLeaderboardsButton");
+		SubMenuButtons("GameOver", gameOver);
 		gameOver.menuAchievements = achievements;
 		gameOver.menuOptions = options;
 		gameOver.menuLeaderboards = leaderboards;
@@ -422,6 +416,14 @@ static class Scene
 		toggle.gameObject.AddComponent<UIButton>();
 		toggle.gameObject.AddComponent<UIButton>().tweenTarget = toggle.activeSprite.gameObject;
 		return toggle;
+	}
+
+	// The buttons that open the achievements, options and leaderboards from a menu
+	static void SubMenuButtons(string prefix, Menu menu)
+	{
+		Button(prefix + "Achievements", menu, "OnAchievementsButton");
+		Button(prefix + "Options", menu, "OnOptionsButton");
+		Button(prefix + "Leaderboards", menu, "OnLeaderboardsButton");
 	}
 
 	// A button whose click calls the menu's public method (none: the menu's code adds its own)

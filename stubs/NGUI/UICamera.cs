@@ -62,22 +62,8 @@ public class UICamera : MonoBehaviour
 					if (old != next)
 					{
 						mSelected = next;
-						if (old != null)
-						{
-							old.SendMessage("OnSelect", false);
-							if (onSelect != null)
-							{
-								onSelect(old, false);
-							}
-						}
-						if (next != null)
-						{
-							next.SendMessage("OnSelect", true);
-							if (onSelect != null)
-							{
-								onSelect(next, true);
-							}
-						}
+						Notify(old, "OnSelect", false, onSelect);
+						Notify(next, "OnSelect", true, onSelect);
 					}
 					if (!mHasNextSelection)
 					{
@@ -130,20 +116,19 @@ public class UICamera : MonoBehaviour
 			return;
 		}
 		mHovered = go;
-		if (old != null)
-		{
-			old.SendMessage("OnHover", false);
-			if (onHover != null)
-			{
-				onHover(old, false);
-			}
-		}
+		Notify(old, "OnHover", false, onHover);
+		Notify(go, "OnHover", true, onHover);
+	}
+
+	// Sends the message to the object, then raises the event for it
+	static void Notify(GameObject go, string message, bool state, BoolDelegate handlers)
+	{
 		if (go != null)
 		{
-			go.SendMessage("OnHover", true);
-			if (onHover != null)
+			go.SendMessage(message, state);
+			if (handlers != null)
 			{
-				onHover(go, true);
+				handlers(go, state);
 			}
 		}
 	}
