@@ -1,11 +1,43 @@
-// Stand-in for Steamworks.NET's SteamManager script (global namespace): Steam is not
-// running here, so it is never initialized. (The real one is a MonoBehaviour; this
-// stand-in only carries the static flag the game reads.)
+// Stand-in for Steamworks.NET's SteamManager script (global namespace): the Steam client is running
+// here (see SteamAPI). It makes itself on first use, on its own GameObject, and delivers Steam's
+// callbacks and call results in its Update.
+using Steamworks;
+using UnityEngine;
 
-public class SteamManager
+public class SteamManager : MonoBehaviour
 {
+	private static SteamManager instance;
+	private bool initialized;
+
 	public static bool Initialized
 	{
-		get { return false; }
+		get
+		{
+			if (instance == null)
+			{
+				new GameObject("SteamManager").AddComponent<SteamManager>();
+			}
+			return instance.initialized;
+		}
+	}
+
+	private void Awake()
+	{
+		instance = this;
+		initialized = SteamAPI.Init();
+	}
+
+	private void OnDestroy()
+	{
+		if (instance == this)
+		{
+			instance = null;
+			SteamAPI.Shutdown();
+		}
+	}
+
+	private void Update()
+	{
+		SteamAPI.RunCallbacks();
 	}
 }

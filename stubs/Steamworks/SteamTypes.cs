@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET (Steam is not running here): the handle structs, enums and
+// Stand-in for Steamworks.NET (see SteamAPI.cs): the handle structs, enums and
 // callback structs the game uses. Names, fields and enum values follow Steamworks.NET.
 
 namespace Steamworks
@@ -113,6 +113,7 @@ namespace Steamworks
 	public struct LeaderboardEntry_t
 	{
 		public CSteamID m_steamIDUser;
+		public int m_nGlobalRank;
 		public int m_nScore;
 	}
 

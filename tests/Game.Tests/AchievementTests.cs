@@ -69,7 +69,7 @@ public class AchievementTests : IDisposable
 	}
 
 	[Fact]
-	public void WithoutSteamSocialManagerCompletesUnlocksUnsuccessfully()
+	public void SocialManagerFailsUnlocksUntilSteamHasTheStatsThenUnlocksThroughSteam()
 	{
 		List<Achievement> unlocked = new List<Achievement>();
 		AchievementManager.OnAchievementUnlocked onUnlocked = (achievement, popup) => unlocked.Add(achievement);
@@ -77,12 +77,17 @@ public class AchievementTests : IDisposable
 		SocialManager social = new GameObject("social").AddComponent<SocialManager>();
 
 		AchievementManager.UnlockAchievement(Achievement.ENTERHALLWAY);
+		bool unlockedBeforeStats = Achievement.ENTERHALLWAY.IsUnlocked();
+		EngineHost.RunFrame();
+		AchievementManager.UnlockAchievement(Achievement.ENTERHALLWAY);
+		EngineHost.RunFrame();
+		EngineHost.RunFrame();
 		AchievementManager.onAchievementUnlocked -= onUnlocked;
-		social.gameObject.SetActive(false);
 		EngineHost.Quit();
 
-		Assert.Equal(new[] { Achievement.ENTERHALLWAY }, requested);
-		Assert.False(Achievement.ENTERHALLWAY.IsUnlocked());
-		Assert.Empty(unlocked);
+		Assert.False(unlockedBeforeStats);
+		Assert.Equal(new[] { Achievement.ENTERHALLWAY, Achievement.ENTERHALLWAY }, requested);
+		Assert.Equal(new[] { Achievement.ENTERHALLWAY }, unlocked);
+		Assert.True(Achievement.ENTERHALLWAY.IsUnlocked());
 	}
 }

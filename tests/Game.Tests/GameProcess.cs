@@ -23,6 +23,7 @@ class GameProcess
 		start.RedirectStandardOutput = true;
 		start.Environment["PERSISTENT_DATA_PATH"] = dataPath;
 		start.Environment["LANG"] = language ?? "en_US.UTF-8";
+		start.Environment["USER"] = "Tester";
 		using (Process process = Process.Start(start))
 		{
 			process.StandardInput.Write(script);

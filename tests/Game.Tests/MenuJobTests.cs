@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // Options, scores, achievements, about, sound, window, controllers, touch and language (jobs 7 to 15)
@@ -28,11 +29,15 @@ public class MenuJobTests
 
 		// After a restart: no music, no sounds, until the music is turned up again during a run
 		screens = game.Run(GameProcess.ToCity + "click Play\nwait 60\npress Space\nscreen\npress Escape\nwait 30\nclick PauseOptions\nwait 30\n" +
-			"click Audio\nwait 5\nslide MusicVolume 1\nclick Music\nwait 60\nscreen\n");
+			"click Audio\nwait 5\nslide MusicVolume 1\nclick Music\nwait 60\nscreen\nclick Music\nwait 5\n");
 		Assert.Contains("menu: MenuInGame", screens[0]);
 		Assert.Null(GameProcess.Label(screens[0], "playing"));
 		Assert.Equal("Now playing: Run", GameProcess.Label(screens[1], "NowPlaying"));
 		Assert.Equal("Run", GameProcess.Label(screens[1], "playing"));
+
+		// The chosen track plays from the start
+		screens = game.Run("wait 100\nscreen\n");
+		Assert.Equal("Daring Escape (menu)", GameProcess.Label(screens[0], "playing"));
 	}
 
 	[Fact]
@@ -88,30 +93,59 @@ public class MenuJobTests
 	}
 
 	[Fact]
-	public void LeaderboardsShowTheScopeAndModeFromTheMapAndFromGameOver()
+	public void LeaderboardsListLocalRunsAndTheUsersBestOnSteam()
 	{
-		List<string> screens = new GameProcess().Run(GameProcess.ToCity + "click Leaderboards\nwait 5\nscreen\nclick Friends\nwait 2\nscreen\n" +
-			"click Global\nwait 2\nscreen\npress Escape\nwait 30\nclick Bombs\nclick Play\nwait 500\nclick GameOverLeaderboards\nwait 30\nscreen\n");
+		// Windows runs: 104m without a jump; onto the second roof, and further, with one
+		const string ToGlobal = "click GameOverLeaderboards\nwait 30\nclick Global\nwait 10\nscreen\npress Escape\nwait 30\n";
+		List<string> screens = new GameProcess().Run(GameProcess.ToCity + "click Leaderboards\nwait 5\nscreen\nclick Friends\nwait 10\nscreen\n" +
+			"click Global\nwait 10\nscreen\npress Escape\nwait 30\nclick Windows\nclick Play\nwait 500\n" + ToGlobal +
+			"click Retry\nwait 278\ndown Space\nwait 20\nup Space\nwait 1000\n" + ToGlobal +
+			"click Retry\nwait 500\nclick GameOverLeaderboards\nwait 30\nscreen\nclick Global\nwait 10\nscreen\nclick Friends\nwait 10\nscreen\n");
 
 		Assert.Contains("menu: MenuLeaderboards", screens[0]);
 		Assert.Equal("Local scores Origin", GameProcess.Label(screens[0], "Title"));
-		Assert.Null(GameProcess.Label(screens[0], "Loading"));
 		Assert.Null(GameProcess.Label(screens[0], "Rank"));
 		Assert.Equal("Friends' scores Origin", GameProcess.Label(screens[1], "Title"));
 		Assert.Equal("All-time scores Origin", GameProcess.Label(screens[2], "Title"));
 		Assert.Null(GameProcess.Label(screens[2], "Loading"));
-		Assert.Contains("menu: MenuGameOver", screens[3]);
-		Assert.Equal("Local scores Bombs", GameProcess.Label(screens[3], "Title"));
+		Assert.Null(GameProcess.Label(screens[2], "Rank"));
+
+		Assert.Equal("All-time scores Windows", GameProcess.Label(screens[3], "Title"));
+		Assert.Equal("1.", GameProcess.Label(screens[3], "Rank"));
+		Assert.Equal("Tester", GameProcess.Label(screens[3], "UserName"));
+		Assert.Equal(104, GameProcess.Metres(screens[3], "Distance"));
+		int best = GameProcess.Metres(screens[4], "Distance");
+		Assert.True(best > 104);
+
+		Assert.Equal("Local scores Windows", GameProcess.Label(screens[5], "Title"));
+		string[] lines = screens[5].Split('\n');
+		Assert.Equal(new[] { "Distance: " + best + "m", "Distance: 104m", "Distance: 104m" }, System.Array.FindAll(lines, line => line.StartsWith("Distance: ")));
+		Assert.Equal(3, System.Array.FindAll(lines, line => Regex.IsMatch(line, @"^UserName: \d+/\d+/\d+ \d+:\d+ [AP]M$")).Length);
+		foreach (string screen in new[] { screens[6], screens[7] })
+		{
+			Assert.Equal("1.", GameProcess.Label(screen, "Rank"));
+			Assert.Equal("Tester", GameProcess.Label(screen, "UserName"));
+			Assert.Equal(best, GameProcess.Metres(screen, "Distance"));
+		}
+		Assert.Equal("Friends' scores Windows", GameProcess.Label(screens[7], "Title"));
 	}
 
 	[Fact]
-	public void AchievementsScreenListsEveryAchievementWithItsState()
+	public void AchievementsScreenShowsARunIntoAHallwayUnlocked()
 	{
-		List<string> screens = new GameProcess().Run(GameProcess.ToCity + "click Play\nwait 500\nclick GameOverAchievements\nwait 30\nscreen\n");
+		// Windows puts a hallway after the second roof; a hop off that roof enters it unless its random
+		// floor is too high or too low for the hop, so a few runs may be needed
+		string[] lines = null;
+		for (int run = 0; run < 8 && (lines == null || !lines[System.Array.IndexOf(lines, "Description: Run into a hallway.") + 1].StartsWith("Status: Unlocked")); run++)
+		{
+			lines = new GameProcess().Run(GameProcess.ToCity + "click Windows\nclick Play\nwait 318\ndown Space\nwait 20\nup Space\nwait 184\n" +
+				"down Space\nwait 4\nup Space\nwait 1000\nclick GameOverAchievements\nwait 30\nscreen\n")[0].Split('\n');
+		}
 
-		string[] lines = screens[0].Split('\n');
 		Assert.Contains("menu: MenuAchievements", lines);
-		Assert.Equal(31, System.Array.FindAll(lines, line => line == "Status: Locked").Length);
+		int row = System.Array.IndexOf(lines, "Name: Come On In");
+		Assert.Matches(@"^Status: Unlocked \d+/\d+/\d+ \d+:\d+ [AP]M$", lines[row + 2]);
+		Assert.Equal(30, System.Array.FindAll(lines, line => line == "Status: Locked").Length);
 		Assert.Equal(4, System.Array.FindAll(lines, line => line == "Name: Secret").Length);
 		Assert.Contains("Name: Windows", lines);
 		Assert.Contains("Description: Run 1000m in Windows.", lines);

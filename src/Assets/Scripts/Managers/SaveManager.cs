@@ -80,7 +80,7 @@ public static class SaveManager {
 		RaiseLoadComplete(result);
 	}
 
-	// There is no cloud store while Steam is not running, so the local data stands
+	// There is no cloud store here (the Steam stand-in keeps none), so the local data stands
 	public static void LoadCloud() {
 		RaiseLoadComplete(SaveLoadResult.NoData);
 	}
