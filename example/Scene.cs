@@ -300,6 +300,10 @@ static class Scene
 		pause.buttonDefault = Button("Resume", pause, "OnResumeButton");
 		Button("Quit", pause, "OnQuitButton");
 		SubMenuButtons("Pause", pause);
+		foreach (UIButton button in pause.GetComponentsInChildren<UIButton>(true))
+		{
+			SlideInAndOut(button.gameObject, new Vector3(0, -720, 0));
+		}
 		pause.menuAchievements = achievements;
 		pause.menuOptions = options;
 		pause.menuLeaderboards = leaderboards;

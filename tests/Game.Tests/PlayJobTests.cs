@@ -100,9 +100,14 @@ public class PlayJobTests
 	[Fact]
 	public void PauseStopsTheRunAndQuittingFromItSavesTheScore()
 	{
-		List<string> screens = new GameProcess().Run(GameProcess.ToCity + "click Play\nwait 60\npress Escape\nwait 30\nscreen\nwait 60\nscreen\n" +
-			"click Resume\nwait 60\nscreen\npress Pause\nwait 30\nscreen\npress Joystick1Button7\nwait 60\nscreen\npress Joystick1Button7\nwait 30\nscreen\n" +
-			"click Quit\nwait 40\nscreen\n");
+		string script = GameProcess.ToCity + "click Play\nwait 60\npress Escape\nwait 30\nscreen\nwait 60\nscreen\n" +
+			"click Resume\nwait 60\nscreen\npress Joystick1Button7\nwait 30\nscreen\npress Joystick1Button7\nwait 60\nscreen\npress Escape\nwait 30\n";
+		foreach (string key in new string[] { "Escape", "Pause", "Joystick1Button7" })
+		{
+			// Resumed with Escape, the run pauses again
+			script += "press Escape\nwait 30\npress " + key + "\nwait 30\nscreen\n";
+		}
+		List<string> screens = new GameProcess().Run(script + "click Quit\nwait 40\nscreen\n");
 
 		Assert.Contains("menu: MenuGamePause", screens[0]);
 		Assert.Equal(GameProcess.Label(screens[0], "Score"), GameProcess.Label(screens[1], "Score"));
@@ -110,8 +115,11 @@ public class PlayJobTests
 		Assert.True(GameProcess.Metres(screens[2], "Score") > GameProcess.Metres(screens[1], "Score"));
 		Assert.Contains("menu: MenuGamePause", screens[3]);
 		Assert.DoesNotContain("MenuGamePause", screens[4]);
-		Assert.Contains("menu: MenuGamePause", screens[5]);
-		Assert.Contains("menu: MenuCity", screens[6]);
-		Assert.Equal(GameProcess.Label(screens[5], "Score"), GameProcess.Label(screens[6], "GameTypeScore"));
+		for (int i = 5; i < 8; i++)
+		{
+			Assert.Contains("menu: MenuGamePause", screens[i]);
+		}
+		Assert.Contains("menu: MenuCity", screens[8]);
+		Assert.Equal(GameProcess.Label(screens[7], "Score"), GameProcess.Label(screens[8], "GameTypeScore"));
 	}
 }
