@@ -148,6 +148,7 @@ static class Program
 		{
 			Console.WriteLine("menu: " + menu.name);
 		}
+		Console.WriteLine("window: " + Screen.width + "x" + Screen.height);
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
 		{
 			if (label.enabled && label.alpha > 0)

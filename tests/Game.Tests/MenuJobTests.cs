@@ -147,18 +147,12 @@ public class MenuJobTests
 	[Fact]
 	public void WindowedSizeIsRememberedAndFullscreenUsesTheDisplay()
 	{
-		// Two players share the screen by halves, so a touch at x = 600 tells the screen's width
-		const string TouchAt600 = "click 1P\nclick Play\nwait 60\ntouch down 1 600 300\nwait 1\nscreen\ntouch up 1\nwait 30\n";
 		GameProcess game = new GameProcess();
-		List<string> screens = game.Run(ToGraphics + "click Fullscreen\nwait 2\nresize 1000 600\nwait 2\nresize 2000 500\nwait 2\n" + BackToCity + TouchAt600);
+		List<string> screens = game.Run(ToGraphics + "screen\nclick Fullscreen\nwait 2\nscreen\nresize 1000 600\nwait 2\nscreen\nresize 2000 500\nwait 2\nscreen\n");
+		screens.AddRange(game.Run(ToGraphics + "screen\nclick Fullscreen\nwait 2\nscreen\nclick Fullscreen\nwait 2\nscreen\n"));
 
-		Assert.Contains("Player2 jump", screens[0]);
-		Assert.Contains("pref_windowedwidth=1000", File.ReadAllText(Path.Combine(game.dataPath, "PlayerPrefs.txt")));
-
-		screens = game.Run(GameProcess.ToCity + TouchAt600 + "press Escape\nwait 30\nclick PauseOptions\nwait 30\nclick Graphics\nwait 5\n" +
-			"click Fullscreen\nwait 2\n" + BackToCity + "click Resume\nwait 60\ntouch down 2 600 300\nwait 1\nscreen\n");
-		Assert.Contains("Player2 jump", screens[0]);
-		Assert.Contains("Player1 jump", screens[1]);
+		string[] sizes = { "1920x1080", "1280x720", "1000x600", "1000x600", "1000x600", "1920x1080", "1000x600" };
+		Assert.Equal(sizes, screens.ConvertAll(screen => GameProcess.Label(screen, "window")));
 	}
 
 	[Fact]
