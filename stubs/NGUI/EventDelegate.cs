@@ -19,10 +19,6 @@ public class EventDelegate
 	[NonSerialized] Callback mCachedCallback;
 	[NonSerialized] Callback mRawCallback;
 
-	public EventDelegate()
-	{
-	}
-
 	public EventDelegate(Callback call)
 	{
 		Set(call);
@@ -116,44 +112,6 @@ public class EventDelegate
 		}
 		MonoBehaviour mb = call.Target as MonoBehaviour;
 		return (object)mb != null && (object)mb == (object)mTarget && string.Equals(mMethodName, call.Method.Name);
-	}
-
-	public override bool Equals(object obj)
-	{
-		Callback call = obj as Callback;
-		if (call != null)
-		{
-			return Matches(call);
-		}
-		EventDelegate del = obj as EventDelegate;
-		if (del == null)
-		{
-			return false;
-		}
-		if (mRawCallback != null || del.mRawCallback != null)
-		{
-			return mRawCallback != null && mRawCallback.Equals(del.mRawCallback);
-		}
-		return (object)mTarget == (object)del.mTarget && string.Equals(mMethodName, del.mMethodName);
-	}
-
-	public override int GetHashCode()
-	{
-		if (mRawCallback != null)
-		{
-			return mRawCallback.GetHashCode();
-		}
-		int hash = ((object)mTarget != null) ? System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(mTarget) : 0;
-		return hash ^ ((mMethodName != null) ? mMethodName.GetHashCode() : 0);
-	}
-
-	public override string ToString()
-	{
-		if (mRawCallback != null)
-		{
-			return mRawCallback.Method.Name;
-		}
-		return ((object)mTarget != null ? mTarget.GetType().Name : "null") + "/" + mMethodName;
 	}
 
 	// Adds the callback unless the list already holds it.

@@ -29,11 +29,6 @@ public class UIButton : MonoBehaviour
 	// The colour of the normal state; NGUI takes it from the target widget at start
 	public Color defaultColor
 	{
-		get
-		{
-			Init();
-			return mDefaultColor;
-		}
 		set
 		{
 			Init();

@@ -4,7 +4,6 @@ using UnityEngine;
 public class UILabel : UIWidget
 {
 	[SerializeField] string mText = "";
-	[SerializeField] UIFont mFont;
 
 	public string text
 	{
@@ -14,7 +13,6 @@ public class UILabel : UIWidget
 
 	public UIFont bitmapFont
 	{
-		get { return mFont; }
-		set { mFont = value; }
+		set { }
 	}
 }

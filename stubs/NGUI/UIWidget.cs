@@ -19,7 +19,7 @@ public class UIWidget : UIRect
 		set { mColor = value; }
 	}
 
-	public override float alpha
+	public float alpha
 	{
 		get { return mColor.a; }
 		set
@@ -32,7 +32,6 @@ public class UIWidget : UIRect
 
 	public int width
 	{
-		get { return mWidth; }
 		set { SetDimensions(value, mHeight); }
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for TouchScript's ITouch (and its Touch implementation): one finger on the screen, with
+// Stand-in for TouchScript's ITouch (and its TouchPoint implementation): one finger on the screen, with
 // the tags of the input that made it, the layer it hit and its position in screen pixels (origin
 // at the bottom left, as Unity's screen coordinates).
 using UnityEngine;
@@ -15,22 +15,15 @@ namespace TouchScript
 
 	internal sealed class TouchPoint : ITouch
 	{
-		readonly int id;
 		readonly Tags tags;
 		readonly TouchLayer layer;
 		readonly Vector2 position;
 
 		internal TouchPoint(int id, Vector2 position, Tags tags, TouchLayer layer)
 		{
-			this.id = id;
 			this.position = position;
 			this.tags = tags;
 			this.layer = layer;
-		}
-
-		internal int Id
-		{
-			get { return id; }
 		}
 
 		public Tags Tags
@@ -46,11 +39,6 @@ namespace TouchScript
 		public Vector2 Position
 		{
 			get { return position; }
-		}
-
-		public override string ToString()
-		{
-			return "Touch " + id + " (" + position.x + ", " + position.y + ") [" + tags + "]";
 		}
 	}
 }

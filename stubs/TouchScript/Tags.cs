@@ -26,10 +26,5 @@ namespace TouchScript
 		{
 			return tag != null && tagList.Contains(tag);
 		}
-
-		public override string ToString()
-		{
-			return string.Join(", ", tagList.ToArray());
-		}
 	}
 }

@@ -119,11 +119,6 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out value) ? value : defaultValue;
 		}
 
-		public static int GetInt(string key)
-		{
-			return GetInt(key, 0);
-		}
-
 		public static void SetInt(string key, int value)
 		{
 			Values[key] = value;
@@ -226,14 +221,11 @@ namespace UnityEngine
 		Auto,
 	}
 
-	// Nothing is drawn here: the cursor is only kept
+	// Nothing is drawn here: the cursor is ignored
 	public static class Cursor
 	{
-		static Texture2D current;
-
 		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
 		{
-			current = texture;
 		}
 	}
 

@@ -11,13 +11,10 @@ namespace UnityEngine
 		[SerializeField] bool m_Orthographic;
 		[SerializeField] float m_NearClipPlane = 0.3f;
 		[SerializeField] float m_FarClipPlane = 1000;
-		[SerializeField] int m_CullingMask = -1;
-		[NonSerialized] float aspectValue = -1;
 
 		public float fieldOfView
 		{
 			get { return m_FieldOfView; }
-			set { m_FieldOfView = value; }
 		}
 
 		public float orthographicSize
@@ -34,19 +31,17 @@ namespace UnityEngine
 
 		public int cullingMask
 		{
-			get { return m_CullingMask; }
-			set { m_CullingMask = value; }
+			set { }
 		}
 
 		public float nearClipPlane { get { return m_NearClipPlane; } }
 
 		public float farClipPlane { get { return m_FarClipPlane; } }
 
-		// The screen's width over its height unless set
+		// The screen's width over its height
 		public float aspect
 		{
-			get { return aspectValue > 0 ? aspectValue : (float)Screen.width / Screen.height; }
-			set { aspectValue = value; }
+			get { return (float)Screen.width / Screen.height; }
 		}
 
 		// Half the view's height at a distance in front of the camera

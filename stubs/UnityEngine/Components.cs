@@ -41,13 +41,11 @@ namespace UnityEngine
 
 		public bool loop
 		{
-			get { return m_Loop; }
 			set { m_Loop = value; }
 		}
 
 		public bool playOnAwake
 		{
-			get { return m_PlayOnAwake; }
 			set { m_PlayOnAwake = value; }
 		}
 
@@ -165,12 +163,10 @@ namespace UnityEngine
 
 	public class MeshFilter : Component
 	{
-		[SerializeField] Mesh m_Mesh;
 
 		public Mesh sharedMesh
 		{
-			get { return m_Mesh; }
-			set { m_Mesh = value; }
+			set { }
 		}
 	}
 

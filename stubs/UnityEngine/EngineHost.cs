@@ -30,11 +30,6 @@ namespace UnityEngine
 			Input.SetHeld(key, held);
 		}
 
-		public static void SetMousePosition(Vector2 position)
-		{
-			Input.mousePositionValue = position;
-		}
-
 		// The user resizes the window
 		public static void Resize(int width, int height)
 		{

@@ -9,8 +9,6 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> heldLastFrame = new HashSet<KeyCode>();
 		static readonly List<KeyCode> down = new List<KeyCode>();
-		static readonly List<KeyCode> up = new List<KeyCode>();
-		internal static Vector3 mousePositionValue;
 
 		internal static void SetHeld(KeyCode key, bool isHeld)
 		{
@@ -27,19 +25,11 @@ namespace UnityEngine
 		internal static void BeginFrame()
 		{
 			down.Clear();
-			up.Clear();
 			foreach (KeyCode key in held)
 			{
 				if (!heldLastFrame.Contains(key))
 				{
 					down.Add(key);
-				}
-			}
-			foreach (KeyCode key in heldLastFrame)
-			{
-				if (!held.Contains(key))
-				{
-					up.Add(key);
 				}
 			}
 			heldLastFrame.Clear();
@@ -68,11 +58,6 @@ namespace UnityEngine
 			return down.Contains(key);
 		}
 
-		public static bool GetKeyUp(KeyCode key)
-		{
-			return up.Contains(key);
-		}
-
 		public static bool GetMouseButton(int button)
 		{
 			return GetKey(KeyCode.Mouse0 + button);
@@ -85,7 +70,8 @@ namespace UnityEngine
 
 		public static bool anyKeyDown { get { return down.Count > 0; } }
 
-		public static Vector3 mousePosition { get { return mousePositionValue; } }
+		// The host moves no pointer: it stays at (0,0,0)
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
 
 		// The arrow keys, without Unity's smoothing
 		public static float GetAxis(string axisName)

@@ -285,7 +285,6 @@ namespace UnityEngine
 		public override string name
 		{
 			get { return gameObjectValue.name; }
-			set { gameObjectValue.name = value; }
 		}
 
 		// Unity 4's shortcuts to the components beside this one
@@ -296,11 +295,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return gameObjectValue.GetComponent<T>();
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return gameObjectValue.GetComponent(type);
 		}
 
 		public T[] GetComponents<T>()
@@ -316,16 +310,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return gameObjectValue.GetComponentsInChildren<T>(includeInactive);
-		}
-
-		public void SendMessage(string methodName)
-		{
-			gameObjectValue.SendMessage(methodName, null);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			gameObjectValue.SendMessage(methodName, value);
 		}
 	}
 
@@ -349,7 +333,6 @@ namespace UnityEngine
 
 		public Quaternion localRotation
 		{
-			get { return localRotationValue; }
 			set { localRotationValue = value; }
 		}
 

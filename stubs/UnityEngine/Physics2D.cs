@@ -26,7 +26,6 @@ namespace UnityEngine
 		// Unity 4's name for the offset
 		public Vector2 center
 		{
-			get { return m_Center; }
 			set { m_Center = value; }
 		}
 
@@ -48,7 +47,6 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		public Collider2D collider;
-		public Vector2 point;
 		public float distance;
 	}
 
@@ -102,7 +100,6 @@ namespace UnityEngine
 				{
 					hit.collider = collider;
 					hit.distance = enter;
-					hit.point = origin + direction * enter;
 				}
 			}
 			if (hit.collider == null)
@@ -141,13 +138,6 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		static string[] layerNames;
-
-		public int value;
-
-		public static implicit operator int(LayerMask mask)
-		{
-			return mask.value;
-		}
 
 		// -1 for a name the project doesn't have
 		public static int NameToLayer(string layerName)

@@ -6,18 +6,14 @@ namespace UnityEngine.SocialPlatforms
 {
 	public interface IScore
 	{
-		string leaderboardID { get; set; }
-		long value { get; set; }
+		long value { get; }
 		DateTime date { get; }
-		string formattedValue { get; }
 		string userID { get; }
-		int rank { get; }
-		void ReportScore(Action<bool> callback);
 	}
 
 	public interface IAchievement
 	{
-		string id { get; set; }
+		string id { get; }
 		bool completed { get; }
 		DateTime lastReportedDate { get; }
 	}
@@ -60,41 +56,28 @@ namespace UnityEngine.SocialPlatforms.Impl
 
 		public Score(string leaderboardID, long value)
 		{
-			this.leaderboardID = leaderboardID;
 			this.value = value;
 			date = DateTime.Now;
 		}
 
-		public string leaderboardID { get; set; }
 		public long value { get; set; }
 		public DateTime date { get; private set; }
-		public string formattedValue { get { return value.ToString(); } }
 		public string userID { get { return userIDValue; } }
-		public int rank { get { return 0; } }
 
 		public void SetUserID(string userID)
 		{
 			userIDValue = userID;
-		}
-
-		// Reported nowhere: no social platform here
-		public void ReportScore(Action<bool> callback)
-		{
-			callback(false);
 		}
 	}
 }
 
 namespace UnityEngine.SocialPlatforms.GameCenter
 {
-	// Game Center is iOS only; its banner setting is kept
+	// Game Center is iOS only; its banner setting is ignored
 	public static class GameCenterPlatform
 	{
-		static bool showCompletionBanner;
-
 		public static void ShowDefaultAchievementCompletionBanner(bool value)
 		{
-			showCompletionBanner = value;
 		}
 	}
 }

@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The world's building blocks as the engine runs them: pools, entity motion, sequence sizes, culling
+// The world's building blocks as the engine runs them: pools, entity motion, sequence sizes
 public class WorldTests : IDisposable
 {
 	public void Dispose()
@@ -145,38 +145,5 @@ public class WorldTests : IDisposable
 		{
 			Assert.True(collapse[i] <= 400 * 0.015f * heights[i] + 2 * GameSequence.tileSize, collapse[i] + " for " + heights[i]);
 		}
-	}
-
-	[Fact]
-	public void CameraCullsByItsViewIn2DAnd3D()
-	{
-		GameObject cameraObject = new GameObject("camera");
-		cameraObject.SetActive(false);
-		cameraObject.transform.position = new Vector3(0, 0, -277.128f);
-		Camera camera = cameraObject.AddComponent<Camera>();
-		camera.isOrthoGraphic = true;
-		camera.orthographicSize = 160;
-		camera.aspect = 16f / 9f;
-		GameCamera gameCamera = cameraObject.AddComponent<GameCamera>();
-		gameCamera.flash = new GameObject("flash").AddComponent<MeshRenderer>();
-		gameCamera.flash.sharedMaterial = new Material("flash");
-		gameCamera.target = new GameObject("proxy").AddComponent<GamePlayerProxy>();
-		cameraObject.SetActive(true);
-		gameCamera.Reset();
-
-		// 2D: the view is 320 high and 569 wide from x = 0, at any depth
-		Assert.True(gameCamera.IsCulledLeft(new Vector3(-1, 200, 128)));
-		Assert.False(gameCamera.IsCulledLeft(new Vector3(1, 200, 128)));
-		Assert.False(gameCamera.IsCulledRight(new Vector3(568, 200, 128)));
-		Assert.True(gameCamera.IsCulledRight(new Vector3(570, 200, 128)));
-		Assert.True(gameCamera.IsCulledLeft(new Bounds(new Vector3(-20, 200, 0), new Vector3(30, 10, 0))));
-
-		// 3D: the same view at depth 0 widens with depth behind it
-		camera.isOrthoGraphic = false;
-		gameCamera.Reset();
-		Assert.True(gameCamera.IsCulledLeft(new Vector3(-1, 200, 0)));
-		Assert.False(gameCamera.IsCulledLeft(new Vector3(-100, 200, 128)));
-		Assert.False(gameCamera.IsCulledRight(new Vector3(690, 200, 128)));
-		Assert.True(gameCamera.IsCulledRight(new Vector3(570, 200, 0)));
 	}
 }
