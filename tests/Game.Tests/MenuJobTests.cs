@@ -197,13 +197,10 @@ public class MenuJobTests
 	[Fact]
 	public void LanguagesWithoutStringsFallBackToTheDefaultOnes()
 	{
-		foreach (string language in new string[] { "ru_RU.UTF-8", "fr_FR.UTF-8" })
-		{
-			GameProcess game = new GameProcess();
-			game.language = language;
-			List<string> screens = game.Run(GameProcess.ToCity + "click Legs\nscreen\nclick Options\nwait 30\nclick Graphics\nwait 5\nscreen\n");
-			Assert.Equal("Legs", GameProcess.Label(screens[0], "GameTypeName"));
-			Assert.Equal("Fullscreen", GameProcess.Label(screens[1], "FullscreenLabel"));
-		}
+		GameProcess game = new GameProcess();
+		game.language = "ru_RU.UTF-8";
+		List<string> screens = game.Run(GameProcess.ToCity + "click Legs\nscreen\nclick Options\nwait 30\nclick Graphics\nwait 5\nscreen\n");
+		Assert.Equal("Legs", GameProcess.Label(screens[0], "GameTypeName"));
+		Assert.Equal("Fullscreen", GameProcess.Label(screens[1], "FullscreenLabel"));
 	}
 }

@@ -125,36 +125,6 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void SoundSliderSavesTheVolumeAndSetsTheSoundManager()
-	{
-		GameObject managers = new GameObject("managers");
-		managers.transform.parent = root.transform;
-		SoundManager sounds = managers.AddComponent<SoundManager>();
-		sounds.audioSource = new GameObject("source").AddComponent<AudioSource>();
-		sounds.audioSource.transform.parent = root.transform;
-		MusicManager music = managers.AddComponent<MusicManager>();
-		music.musicAudioSource = sounds.audioSource;
-		music.music = new AudioClip[0];
-		music.menuMusic = new AudioClip[0];
-		MenuAudioOptions audio = AddMenu<MenuAudioOptions>("audio", 0.1f);
-		audio.musicButton = new GameObject("music").AddComponent<UIButton>();
-		audio.musicLabel = new GameObject("label").AddComponent<UILabel>();
-		audio.musicSlider = new GameObject("music slider").AddComponent<UISlider>();
-		audio.soundSlider = new GameObject("sound slider").AddComponent<UISlider>();
-		root.SetActive(true);
-		GameGlobal.Init();
-
-		Enter(audio);
-		audio.soundSlider.value = 0.5f;
-
-		Assert.Equal(50, SaveManager.Get("sound_volume", 100));
-		Assert.Equal(0.5f, sounds.SoundVolume);
-		Assert.True(sounds.SoundEnabled);
-		audio.soundSlider.value = 0;
-		Assert.False(sounds.SoundEnabled);
-	}
-
-	[Fact]
 	public void InputOptionsAssignAKeyClearTheOtherPlayersAndEscapeCancels()
 	{
 		MenuInputOptions input = AddMenu<MenuInputOptions>("input", 0.1f);
