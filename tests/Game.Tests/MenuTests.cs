@@ -188,7 +188,7 @@ public class MenuTests : IDisposable
 		AchievementManager.AchievementUnlockComplete(Achievement.RUN_MARATHON, true, new DateTime(2022, 3, 4, 5, 6, 0), false);
 		row.RefreshAchievementData();
 		Assert.Equal(Achievement.RUN_MARATHON.GetLocalizedName(), row.achievementName.text);
-		Assert.Equal(string.Format(LocalizationManager.GetString("@achievement_unlocked"), "3/4/22 5:06 AM"), row.status.text);
+		Assert.Equal(string.Format(LocalizationManager.GetString("@achievement_unlocked"), new DateTime(2022, 3, 4, 5, 6, 0).ToString("M/d/yy h:mm tt")), row.status.text);
 		Assert.Equal(Color.white, row.achievementName.color);
 	}
 }

@@ -1,9 +1,20 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Saves and PlayerPrefs of the tests in this process go to a temp folder, never the user's own
+static class TestDataPath
+{
+	[ModuleInitializer]
+	internal static void Set()
+	{
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
+	}
+}
 
 // Save data: SaveManager's file, and the best scores LeaderboardsManager keeps in it
 public class SaveDataTests
