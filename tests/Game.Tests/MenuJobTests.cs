@@ -13,7 +13,7 @@ public class MenuJobTests
 	[Fact]
 	public void AudioOptionsCycleTheMusicAndSetVolumesThatStay()
 	{
-		GameProcess game = new GameProcess();
+		using GameProcess game = new GameProcess();
 		List<string> screens = game.Run(ToAudio + "screen\nclick Music\nwait 60\nscreen\nclick Music\nclick Music\nwait 60\nscreen\n" +
 			"slide SoundVolume 0.5\nwait 1\nscreen\nslide MusicVolume 0\nslide SoundVolume 0\nwait 60\nscreen\n");
 
@@ -38,7 +38,7 @@ public class MenuJobTests
 	[Fact]
 	public void GraphicsOptionsCycleAntiAliasingSwitchModeAndStay()
 	{
-		GameProcess game = new GameProcess();
+		using GameProcess game = new GameProcess();
 		List<string> screens = game.Run(ToGraphics + "screen\nclick AntiAliasing\nwait 1\nscreen\nclick AntiAliasing\nwait 1\nscreen\n" +
 			"click AntiAliasing\nwait 1\nscreen\nclick AntiAliasing\nwait 1\nscreen\nclick AntiAliasing\nclick GraphicsMode\nclick Fullscreen\nwait 1\nscreen\n");
 
@@ -59,7 +59,7 @@ public class MenuJobTests
 	[Fact]
 	public void InputOptionsRebindEachPlayersKeysAndTheNewKeyJumps()
 	{
-		GameProcess game = new GameProcess();
+		using GameProcess game = new GameProcess();
 		List<string> screens = game.Run(ToInput + "click SelectPlayer1\nwait 1\nscreen\npress K\nwait 1\nscreen\n" +
 			"click SelectPlayer2\nwait 1\npress K\nwait 1\nscreen\nclick SelectPlayer1\nwait 1\nmouse down 1\nwait 1\nmouse up 1\nwait 1\nscreen\n" +
 			"click SelectPlayer2\nwait 1\npress Joystick2Button3\nwait 1\nclick SelectPlayer1\nwait 1\npress Escape\nwait 1\nscreen\n" +
@@ -120,7 +120,8 @@ public class MenuJobTests
 	[Fact]
 	public void AboutShowsItsStringsAndDropsTheMissingOne()
 	{
-		List<string> screens = new GameProcess().Run(GameProcess.ToCity + "click About\nwait 5\nscreen\n");
+		using GameProcess game = new GameProcess();
+		List<string> screens = game.Run(GameProcess.ToCity + "click About\nwait 5\nscreen\n");
 
 		Assert.Contains("menu: MenuAbout", screens[0]);
 		Assert.Equal("About", GameProcess.Label(screens[0], "@about_title"));
@@ -149,7 +150,7 @@ public class MenuJobTests
 	{
 		// Two players share the screen by halves, so a touch at x = 600 tells the screen's width
 		const string TouchAt600 = "click 1P\nclick Play\nwait 60\ntouch down 1 600 300\nwait 1\nscreen\ntouch up 1\nwait 30\n";
-		GameProcess game = new GameProcess();
+		using GameProcess game = new GameProcess();
 		List<string> screens = game.Run(ToGraphics + "click Fullscreen\nwait 2\nresize 1000 600\nwait 2\nresize 2000 500\nwait 2\n" + BackToCity + TouchAt600);
 
 		Assert.Contains("Player2 jump", screens[0]);
@@ -164,7 +165,7 @@ public class MenuJobTests
 	[Fact]
 	public void ControllerFollowsItsJumpButtonAndVibratesWhenAllowed()
 	{
-		GameProcess game = new GameProcess();
+		using GameProcess game = new GameProcess();
 		List<string> screens = game.Run("pad 2 on\n" + ToInput + "click SelectPlayer1\nwait 1\npress Joystick2Button5\nwait 1\n" +
 			"click Vibration\nwait 1\nscreen\nclick Vibration\nwait 1\nscreen\nwait 10\nscreen\nclick Vibration\nwait 1\nscreen\n" +
 			BackToCity + "click Play\nwait 60\npress Joystick2Button5\nscreen\n");
@@ -183,7 +184,8 @@ public class MenuJobTests
 	[Fact]
 	public void TouchesJumpByScreenHalfOutsideThePauseButton()
 	{
-		List<string> screens = new GameProcess().Run(GameProcess.ToCity + "click 1P\nclick Play\nwait 60\n" +
+		using GameProcess game = new GameProcess();
+		List<string> screens = game.Run(GameProcess.ToCity + "click 1P\nclick Play\nwait 60\n" +
 			"touch down 1 200 300\nwait 1\nscreen\ntouch up 1\nwait 30\ntouch down 2 1400 300\nwait 1\nscreen\ntouch up 2\nwait 30\n" +
 			"touch down 3 1860 1020\nwait 1\nscreen\ntouch up 3\n");
 
@@ -197,7 +199,7 @@ public class MenuJobTests
 	[Fact]
 	public void LanguagesWithoutStringsFallBackToTheDefaultOnes()
 	{
-		GameProcess game = new GameProcess();
+		using GameProcess game = new GameProcess();
 		game.language = "ru_RU.UTF-8";
 		List<string> screens = game.Run(GameProcess.ToCity + "click Legs\nscreen\nclick Options\nwait 30\nclick Graphics\nwait 5\nscreen\n");
 		Assert.Equal("Legs", GameProcess.Label(screens[0], "GameTypeName"));

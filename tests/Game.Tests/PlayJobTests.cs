@@ -7,7 +7,8 @@ public class PlayJobTests
 	[Fact]
 	public void BootShowsSplashTitleThenTheCityMap()
 	{
-		List<string> screens = new GameProcess().Run("wait 100\nscreen\nwait 100\nscreen\npress Space\nwait 30\nscreen\n");
+		using GameProcess game = new GameProcess();
+		List<string> screens = game.Run("wait 100\nscreen\nwait 100\nscreen\npress Space\nwait 30\nscreen\n");
 
 		Assert.Contains("menu: MenuSplash", screens[0]);
 		Assert.Contains(" (menu)", GameProcess.Label(screens[0], "playing"));
@@ -21,7 +22,8 @@ public class PlayJobTests
 	[Fact]
 	public void CityMapPicksModesAndPlayersAndExits()
 	{
-		GameProcess game = new GameProcess();
+		using GameProcess game = new GameProcess();
+		game.expectedError = "error: cannot run 'click 2P'";
 		List<string> screens = game.Run(GameProcess.ToCity + "click Bombs\nscreen\nclick 2P\nclick 1P\nclick Pure\nscreen\nclick Exit\nscreen\n");
 
 		Assert.Equal("Bombs", GameProcess.Label(screens[0], "GameTypeName"));
@@ -44,7 +46,8 @@ public class PlayJobTests
 		}
 		script += "click Origin\nclick Play\nwait 60\npress Space\nscreen\nwait 40\npress LeftControl\nscreen\nwait 40\n" +
 			"mouse down 0\nwait 1\nscreen\nmouse up 0\nwait 40\npress Joystick1Button0\nscreen\n";
-		List<string> screens = new GameProcess().Run(script);
+		using GameProcess game = new GameProcess();
+		List<string> screens = game.Run(script);
 
 		for (int i = 0; i < modes.Length; i++)
 		{
@@ -66,7 +69,8 @@ public class PlayJobTests
 	[Fact]
 	public void TwoPlayersJumpWithTheirOwnKeys()
 	{
-		List<string> screens = new GameProcess().Run(GameProcess.ToCity + "click 1P\nclick Play\nwait 60\nscreen\npress Space\nscreen\nwait 40\npress Return\nscreen\n");
+		using GameProcess game = new GameProcess();
+		List<string> screens = game.Run(GameProcess.ToCity + "click 1P\nclick Play\nwait 60\nscreen\npress Space\nscreen\nwait 40\npress Return\nscreen\n");
 
 		Assert.Contains("menu: MenuInGame2P", screens[0]);
 		Assert.StartsWith("P1 ", GameProcess.Label(screens[0], "P1Score"));
@@ -80,7 +84,7 @@ public class PlayJobTests
 	[Fact]
 	public void DeathShowsTheEpitaphRetryRestartsAndTheBestScoreStays()
 	{
-		GameProcess game = new GameProcess();
+		using GameProcess game = new GameProcess();
 		List<string> screens = game.Run(GameProcess.ToCity + "click Play\nwait 500\nscreen\nclick Retry\nwait 40\nscreen\nwait 500\n" +
 			"click GameOverQuit\nwait 40\nscreen\nclick 1P\nclick Origin\nscreen\n");
 
@@ -100,7 +104,8 @@ public class PlayJobTests
 	[Fact]
 	public void PauseStopsTheRunAndQuittingFromItSavesTheScore()
 	{
-		List<string> screens = new GameProcess().Run(GameProcess.ToCity + "click Play\nwait 60\npress Escape\nwait 30\nscreen\nwait 60\nscreen\n" +
+		using GameProcess game = new GameProcess();
+		List<string> screens = game.Run(GameProcess.ToCity + "click Play\nwait 60\npress Escape\nwait 30\nscreen\nwait 60\nscreen\n" +
 			"click Resume\nwait 60\nscreen\npress Pause\nwait 30\nscreen\npress Joystick1Button7\nwait 60\nscreen\npress Joystick1Button7\nwait 30\nscreen\n" +
 			"click Quit\nwait 40\nscreen\n");
 
