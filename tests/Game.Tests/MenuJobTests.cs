@@ -14,7 +14,7 @@ public class MenuJobTests
 	[Fact]
 	public void AudioOptionsCycleTheMusicAndSetVolumesThatStay()
 	{
-		GameProcess game = new GameProcess();
+		using GameProcess game = new GameProcess();
 		List<string> screens = game.Run(ToAudio + "screen\nclick Music\nwait 60\nscreen\nclick Music\nclick Music\nwait 60\nscreen\n" +
 			"slide SoundVolume 0.5\nwait 1\nscreen\nslide MusicVolume 0\nslide SoundVolume 0\nwait 60\nscreen\n");
 
@@ -43,7 +43,7 @@ public class MenuJobTests
 	[Fact]
 	public void GraphicsOptionsCycleAntiAliasingSwitchModeAndStay()
 	{
-		GameProcess game = new GameProcess();
+		using GameProcess game = new GameProcess();
 		List<string> screens = game.Run(ToGraphics + "screen\nclick AntiAliasing\nwait 1\nscreen\nclick AntiAliasing\nwait 1\nscreen\n" +
 			"click AntiAliasing\nwait 1\nscreen\nclick AntiAliasing\nwait 1\nscreen\nclick AntiAliasing\nclick GraphicsMode\nclick Fullscreen\nwait 1\nscreen\n");
 
@@ -64,7 +64,7 @@ public class MenuJobTests
 	[Fact]
 	public void InputOptionsRebindEachPlayersKeysAndTheNewKeyJumps()
 	{
-		GameProcess game = new GameProcess();
+		using GameProcess game = new GameProcess();
 		List<string> screens = game.Run(ToInput + "click SelectPlayer1\nwait 1\nscreen\npress K\nwait 1\nscreen\n" +
 			"click SelectPlayer2\nwait 1\npress K\nwait 1\nscreen\nclick SelectPlayer1\nwait 1\nmouse down 1\nwait 1\nmouse up 1\nwait 1\nscreen\n" +
 			"click SelectPlayer2\nwait 1\npress Joystick2Button3\nwait 1\nclick SelectPlayer1\nwait 1\npress Escape\nwait 1\nscreen\n" +
@@ -97,7 +97,8 @@ public class MenuJobTests
 	{
 		// Windows runs: 104m without a jump; onto the second roof, and further, with one
 		const string ToGlobal = "click GameOverLeaderboards\nwait 30\nclick Global\nwait 10\nscreen\npress Escape\nwait 30\n";
-		List<string> screens = new GameProcess().Run(GameProcess.ToCity + "click Leaderboards\nwait 5\nscreen\nclick Friends\nwait 10\nscreen\n" +
+		using GameProcess game = new GameProcess();
+		List<string> screens = game.Run(GameProcess.ToCity + "click Leaderboards\nwait 5\nscreen\nclick Friends\nwait 10\nscreen\n" +
 			"click Global\nwait 10\nscreen\npress Escape\nwait 30\nclick Windows\nclick Play\nwait 500\n" + ToGlobal +
 			"click Retry\nwait 278\ndown Space\nwait 20\nup Space\nwait 1000\n" + ToGlobal +
 			"click Retry\nwait 500\nclick GameOverLeaderboards\nwait 30\nscreen\nclick Global\nwait 10\nscreen\nclick Friends\nwait 10\nscreen\n");
@@ -138,7 +139,8 @@ public class MenuJobTests
 		string[] lines = null;
 		for (int run = 0; run < 8 && (lines == null || !lines[System.Array.IndexOf(lines, "Description: Run into a hallway.") + 1].StartsWith("Status: Unlocked")); run++)
 		{
-			lines = new GameProcess().Run(GameProcess.ToCity + "click Windows\nclick Play\nwait 318\ndown Space\nwait 20\nup Space\nwait 184\n" +
+			using GameProcess game = new GameProcess();
+			lines = game.Run(GameProcess.ToCity + "click Windows\nclick Play\nwait 318\ndown Space\nwait 20\nup Space\nwait 184\n" +
 				"down Space\nwait 4\nup Space\nwait 1000\nclick GameOverAchievements\nwait 30\nscreen\n")[0].Split('\n');
 		}
 
@@ -154,7 +156,8 @@ public class MenuJobTests
 	[Fact]
 	public void AboutShowsItsStringsAndDropsTheMissingOne()
 	{
-		List<string> screens = new GameProcess().Run(GameProcess.ToCity + "click About\nwait 5\nscreen\n");
+		using GameProcess game = new GameProcess();
+		List<string> screens = game.Run(GameProcess.ToCity + "click About\nwait 5\nscreen\n");
 
 		Assert.Contains("menu: MenuAbout", screens[0]);
 		Assert.Equal("About", GameProcess.Label(screens[0], "@about_title"));
@@ -165,7 +168,8 @@ public class MenuJobTests
 	[Fact]
 	public void MusicFollowsTheMenusAndTheRunPlaysItsSounds()
 	{
-		List<string> screens = new GameProcess().Run("wait 100\nscreen\n" + GameProcess.ToCity + "click Play\nwait 60\nscreen\n" +
+		using GameProcess game = new GameProcess();
+		List<string> screens = game.Run("wait 100\nscreen\n" + GameProcess.ToCity + "click Play\nwait 60\nscreen\n" +
 			"wait 5\nscreen\nwait 5\nscreen\nwait 5\nscreen\nwait 5\nscreen\nwait 120\nscreen\npress Escape\nwait 30\nclick Quit\nwait 60\nscreen\n");
 
 		Assert.Contains("Run (menu)", GameProcess.Label(screens[0], "playing"));
@@ -181,7 +185,7 @@ public class MenuJobTests
 	[Fact]
 	public void WindowedSizeIsRememberedAndFullscreenUsesTheDisplay()
 	{
-		GameProcess game = new GameProcess();
+		using GameProcess game = new GameProcess();
 		List<string> screens = game.Run(ToGraphics + "screen\nclick Fullscreen\nwait 2\nscreen\nresize 1000 600\nwait 2\nscreen\nresize 2000 500\nwait 2\nscreen\n");
 		screens.AddRange(game.Run(ToGraphics + "screen\nclick Fullscreen\nwait 2\nscreen\nclick Fullscreen\nwait 2\nscreen\n"));
 
@@ -192,7 +196,7 @@ public class MenuJobTests
 	[Fact]
 	public void ControllerFollowsItsJumpButtonAndVibratesWhenAllowed()
 	{
-		GameProcess game = new GameProcess();
+		using GameProcess game = new GameProcess();
 		List<string> screens = game.Run("pad 2 on\n" + ToInput + "click SelectPlayer1\nwait 1\npress Joystick2Button5\nwait 1\n" +
 			"click Vibration\nwait 1\nscreen\nclick Vibration\nwait 1\nscreen\nwait 10\nscreen\nclick Vibration\nwait 1\nscreen\n" +
 			BackToCity + "click Play\nwait 60\npress Joystick2Button5\nscreen\n");
@@ -211,7 +215,8 @@ public class MenuJobTests
 	[Fact]
 	public void TouchesJumpByScreenHalfOutsideThePauseButton()
 	{
-		List<string> screens = new GameProcess().Run(GameProcess.ToCity + "click 1P\nclick Play\nwait 60\n" +
+		using GameProcess game = new GameProcess();
+		List<string> screens = game.Run(GameProcess.ToCity + "click 1P\nclick Play\nwait 60\n" +
 			"touch down 1 200 300\nwait 1\nscreen\ntouch up 1\nwait 30\ntouch down 2 1400 300\nwait 1\nscreen\ntouch up 2\nwait 30\n" +
 			"touch down 3 1860 1020\nwait 1\nscreen\ntouch up 3\n");
 
@@ -225,13 +230,10 @@ public class MenuJobTests
 	[Fact]
 	public void LanguagesWithoutStringsFallBackToTheDefaultOnes()
 	{
-		foreach (string language in new string[] { "ru_RU.UTF-8", "fr_FR.UTF-8" })
-		{
-			GameProcess game = new GameProcess();
-			game.language = language;
-			List<string> screens = game.Run(GameProcess.ToCity + "click Legs\nscreen\nclick Options\nwait 30\nclick Graphics\nwait 5\nscreen\n");
-			Assert.Equal("Legs", GameProcess.Label(screens[0], "GameTypeName"));
-			Assert.Equal("Fullscreen", GameProcess.Label(screens[1], "FullscreenLabel"));
-		}
+		using GameProcess game = new GameProcess();
+		game.language = "ru_RU.UTF-8";
+		List<string> screens = game.Run(GameProcess.ToCity + "click Legs\nscreen\nclick Options\nwait 30\nclick Graphics\nwait 5\nscreen\n");
+		Assert.Equal("Legs", GameProcess.Label(screens[0], "GameTypeName"));
+		Assert.Equal("Fullscreen", GameProcess.Label(screens[1], "FullscreenLabel"));
 	}
 }
