@@ -134,14 +134,14 @@ public class MenuJobTests
 	[Fact]
 	public void AchievementsScreenShowsARunIntoAHallwayUnlocked()
 	{
-		// Windows puts a hallway after the second roof; a hop off that roof enters it unless its random
-		// floor is too high or too low for the hop, so a few runs may be needed
+		// Windows puts a hallway after the second roof. Two players hop off that roof at two times; the
+		// roof's obstacles and the hallway's height are random, so half the runs miss it and a few may be needed
 		string[] lines = null;
-		for (int run = 0; run < 8 && (lines == null || !lines[System.Array.IndexOf(lines, "Description: Run into a hallway.") + 1].StartsWith("Status: Unlocked")); run++)
+		for (int run = 0; run < 16 && (lines == null || !lines[System.Array.IndexOf(lines, "Description: Run into a hallway.") + 1].StartsWith("Status: Unlocked")); run++)
 		{
 			using GameProcess game = new GameProcess();
-			lines = game.Run(GameProcess.ToCity + "click Windows\nclick Play\nwait 318\ndown Space\nwait 20\nup Space\nwait 184\n" +
-				"down Space\nwait 4\nup Space\nwait 1000\nclick GameOverAchievements\nwait 30\nscreen\n")[0].Split('\n');
+			lines = game.Run(GameProcess.ToCity + "click Windows\nclick 1P\nclick Play\nwait 318\ndown Space\ndown Return\nwait 20\nup Space\nup Return\n" +
+				"wait 176\ndown Return\nwait 4\nup Return\nwait 8\ndown Space\nwait 4\nup Space\nwait 1000\nclick GameOverAchievements\nwait 30\nscreen\n")[0].Split('\n');
 		}
 
 		Assert.Contains("menu: MenuAchievements", lines);
