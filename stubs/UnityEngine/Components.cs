@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine's audio, rendering and animation components. Nothing is heard or drawn:
 // AudioSource keeps a playback clock (advanced by unscaled time, a clip that doesn't loop stops at its
-// end); renderers, meshes and materials keep their state; Animator keeps the state it was told to play.
+// end); renderers and materials keep the state the game reads back, meshes are empty; Animator keeps
+// the state it was told to play.
 using System;
 
 namespace UnityEngine
