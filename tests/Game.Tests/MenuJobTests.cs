@@ -10,6 +10,8 @@ public class MenuJobTests
 	const string ToGraphics = GameProcess.ToCity + "click Options\nwait 30\nclick Graphics\nwait 5\n";
 	const string ToInput = GameProcess.ToCity + "click Options\nwait 30\nclick Input\nwait 5\n";
 	const string BackToCity = "press Escape\nwait 5\npress Escape\nwait 30\n";
+	// A date and time as the game writes it in English ("M/d/yy h:mm tt")
+	const string Date = @"\d+/\d+/\d+ \d+:\d+ [AP]M";
 
 	[Fact]
 	public void AudioOptionsCycleTheMusicAndSetVolumesThatStay()
@@ -121,7 +123,7 @@ public class MenuJobTests
 		Assert.Equal("Local scores Windows", GameProcess.Label(screens[5], "Title"));
 		string[] lines = screens[5].Split('\n');
 		Assert.Equal(new[] { "Distance: " + best + "m", "Distance: 104m", "Distance: 104m" }, System.Array.FindAll(lines, line => line.StartsWith("Distance: ")));
-		Assert.Equal(3, System.Array.FindAll(lines, line => Regex.IsMatch(line, @"^UserName: \d+/\d+/\d+ \d+:\d+ [AP]M$")).Length);
+		Assert.Equal(3, System.Array.FindAll(lines, line => Regex.IsMatch(line, "^UserName: " + Date + "$")).Length);
 		foreach (string screen in new[] { screens[6], screens[7] })
 		{
 			Assert.Equal("1.", GameProcess.Label(screen, "Rank"));
@@ -137,16 +139,17 @@ public class MenuJobTests
 		// Windows puts a hallway after the second roof. Two players hop off that roof at two times; the
 		// roof's obstacles and the hallway's height are random, so half the runs miss it and a few may be needed
 		string[] lines = null;
-		for (int run = 0; run < 16 && (lines == null || !lines[System.Array.IndexOf(lines, "Description: Run into a hallway.") + 1].StartsWith("Status: Unlocked")); run++)
+		string status = null;
+		for (int run = 0; run < 16 && (status == null || !status.StartsWith("Status: Unlocked")); run++)
 		{
 			using GameProcess game = new GameProcess();
 			lines = game.Run(GameProcess.ToCity + "click Windows\nclick 1P\nclick Play\nwait 318\ndown Space\ndown Return\nwait 20\nup Space\nup Return\n" +
 				"wait 176\ndown Return\nwait 4\nup Return\nwait 8\ndown Space\nwait 4\nup Space\nwait 1000\nclick GameOverAchievements\nwait 30\nscreen\n")[0].Split('\n');
+			status = lines[System.Array.IndexOf(lines, "Name: Come On In") + 2];
 		}
 
 		Assert.Contains("menu: MenuAchievements", lines);
-		int row = System.Array.IndexOf(lines, "Name: Come On In");
-		Assert.Matches(@"^Status: Unlocked \d+/\d+/\d+ \d+:\d+ [AP]M$", lines[row + 2]);
+		Assert.Matches("^Status: Unlocked " + Date + "$", status);
 		Assert.Equal(30, System.Array.FindAll(lines, line => line == "Status: Locked").Length);
 		Assert.Equal(4, System.Array.FindAll(lines, line => line == "Name: Secret").Length);
 		Assert.Contains("Name: Windows", lines);
