@@ -154,9 +154,15 @@ namespace Steamworks
 			return true;
 		}
 
-		// The leaderboard is made on its first find; its handle is its place in the list, from 1
+		// Finds one of the app's leaderboards: those named in STEAM_LEADERBOARDS (comma-separated), or any
+		// name when it is unset. A leaderboard is made on its first find; its handle is its place in the list, from 1
 		public static SteamAPICall_t FindLeaderboard(string pchLeaderboardName)
 		{
+			string appLeaderboards = Environment.GetEnvironmentVariable("STEAM_LEADERBOARDS");
+			if (appLeaderboards != null && Array.IndexOf(appLeaderboards.Split(','), pchLeaderboardName) < 0)
+			{
+				return SteamAPI.Call(new LeaderboardFindResult_t { m_bLeaderboardFound = 0 });
+			}
 			if (!leaderboards.Contains(pchLeaderboardName))
 			{
 				leaderboards.Add(pchLeaderboardName);

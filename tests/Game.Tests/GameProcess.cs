@@ -14,6 +14,8 @@ class GameProcess : IDisposable
 
 	public readonly string dataPath = Path.Combine(Path.GetTempPath(), "game-jobs-" + Guid.NewGuid().ToString("N"));
 	public string language;
+	// The leaderboards the app has on Steam (comma-separated); any name when null
+	public string steamLeaderboards;
 	// The one `error:` line the script is meant to print
 	public string expectedError;
 	public string output;
@@ -28,6 +30,7 @@ class GameProcess : IDisposable
 		start.Environment["LANG"] = language ?? "en_US.UTF-8";
 		start.Environment["USER"] = "Tester";
 		start.Environment["STEAM_LANGUAGE"] = "";
+		start.Environment["STEAM_LEADERBOARDS"] = steamLeaderboards;
 		using (Process process = Process.Start(start))
 		{
 			Task<string> read = process.StandardOutput.ReadToEndAsync();

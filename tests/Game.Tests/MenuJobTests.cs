@@ -134,6 +134,23 @@ public class MenuJobTests
 	}
 
 	[Fact]
+	public void LeaderboardsThatSteamLacksFailAndTheOthersStillLoad()
+	{
+		// Steam has Origin's leaderboard and not Windows': a Windows run, then an Origin run
+		using GameProcess game = new GameProcess { steamLeaderboards = "origin" };
+		List<string> screens = game.Run(GameProcess.ToCity + "click Windows\nclick Play\nwait 500\nclick GameOverLeaderboards\nwait 30\nclick Global\nwait 10\nscreen\n" +
+			"press Escape\nwait 30\nclick GameOverQuit\nwait 60\nclick Origin\nclick Play\nwait 60\npress Space\nwait 440\nclick GameOverLeaderboards\nwait 30\nclick Global\nwait 10\nscreen\n");
+
+		Assert.Equal("All-time scores Windows", GameProcess.Label(screens[0], "Title"));
+		Assert.Null(GameProcess.Label(screens[0], "Loading"));
+		Assert.Null(GameProcess.Label(screens[0], "Rank"));
+		Assert.Equal("All-time scores Origin", GameProcess.Label(screens[1], "Title"));
+		Assert.Null(GameProcess.Label(screens[1], "Loading"));
+		Assert.Equal("1.", GameProcess.Label(screens[1], "Rank"));
+		Assert.Equal(GameProcess.Metres(screens[1], "Score"), GameProcess.Metres(screens[1], "Distance"));
+	}
+
+	[Fact]
 	public void AchievementsScreenShowsARunIntoAHallwayUnlocked()
 	{
 		// Windows puts a hallway after the second roof. Two players hop off that roof at two times; the

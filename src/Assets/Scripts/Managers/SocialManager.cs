@@ -474,10 +474,31 @@ public class SocialManager : MonoBehaviour {
 				}
 			}
 		} else {
+			// The leaderboard can't be had: its queued score and requests fail, and the queue moves on
+			string notFoundID;
+			IScore scoreToUpload;
+			Dictionary<LeaderboardsManager.ScoreDomain, List<Action<IScore[]>>> scoreRequest;
 			lock (this) {
 				steamCurrentLeaderboard = (SteamLeaderboard_t) 0;
 				if (steamLeaderboardState == SteamLeaderboardState.Finding) {
 					steamLeaderboardState = SteamLeaderboardState.None;
+				}
+				notFoundID = steamCurrentLeaderboardID;
+				steamLeaderboardsScoresToUpload.TryGetValue(notFoundID, out scoreToUpload);
+				steamLeaderboardsScoresToDownload.TryGetValue(notFoundID, out scoreRequest);
+				steamLeaderboardsScoresToUpload.Remove(notFoundID);
+				steamLeaderboardsScoresToDownload.Remove(notFoundID);
+				steamCurrentLeaderboardID = string.Empty;
+			}
+			
+			if (scoreToUpload != null) {
+				LeaderboardsManager.ScoreReportComplete(notFoundID, false);
+			}
+			if (scoreRequest != null) {
+				foreach (List<Action<IScore[]>> callbacks in scoreRequest.Values) {
+					foreach (Action<IScore[]> scoresCallback in callbacks) {
+						scoresCallback(null);
+					}
 				}
 			}
 		}
