@@ -40,8 +40,8 @@ public static class AchievementUtil {
 	private static Dictionary<Guid, Achievement> achievementMap = new Dictionary<Guid, Achievement>();
 	private static Dictionary<string, Achievement> achievementSocialMap = new Dictionary<string, Achievement>();
 
-	public static readonly Achievement[] gameTypes1P = {Achievement.CHALLENGE_WINDOWS, Achievement.CHALLENGE_BOMBS, Achievement.CHALLENGE_PURE, Achievement.CHALLENGE_LEGS, Achievement.CHALLENGE_COLLAPSE, Achievement.CHALLENGE_INVISIBLE, Achievement.CHALLENGE_FAST, Achievement.CHALLENGE_OBSTACLES};
-	public static readonly Achievement[] gameTypes2P = {Achievement.CHALLENGE_WINDOWS_2P, Achievement.CHALLENGE_BOMBS_2P, Achievement.CHALLENGE_PURE_2P, Achievement.CHALLENGE_LEGS_2P, Achievement.CHALLENGE_COLLAPSE_2P, Achievement.CHALLENGE_INVISIBLE_2P, Achievement.CHALLENGE_FAST_2P, Achievement.CHALLENGE_OBSTACLES_2P};
+	public static readonly Achievement[] challengeAchievements1P = {Achievement.CHALLENGE_WINDOWS, Achievement.CHALLENGE_BOMBS, Achievement.CHALLENGE_PURE, Achievement.CHALLENGE_LEGS, Achievement.CHALLENGE_COLLAPSE, Achievement.CHALLENGE_INVISIBLE, Achievement.CHALLENGE_FAST, Achievement.CHALLENGE_OBSTACLES};
+	public static readonly Achievement[] challengeAchievements2P = {Achievement.CHALLENGE_WINDOWS_2P, Achievement.CHALLENGE_BOMBS_2P, Achievement.CHALLENGE_PURE_2P, Achievement.CHALLENGE_LEGS_2P, Achievement.CHALLENGE_COLLAPSE_2P, Achievement.CHALLENGE_INVISIBLE_2P, Achievement.CHALLENGE_FAST_2P, Achievement.CHALLENGE_OBSTACLES_2P};
 
 	static AchievementUtil() {
 		achievementData.Add(Achievement.FIND_MOTHERSHIP, new AchievementData(Achievement.FIND_MOTHERSHIP, "2B84BA00-667D-11E2-BCFD-0800200C9A66"));

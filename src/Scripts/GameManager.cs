@@ -172,13 +172,13 @@ public class GameManager : MonoBehaviour {
 			CheckSequence(player2);
 		}
 		if(GameType.Origin != GameGlobal.gameType && GameGlobal.GetPlayersDistance() >= GameTypeUtil.GetGoal(GameGlobal.gameType)) {
-			var playerCount2 = GameGlobal.playersCount == 2;
+			var is2Player = GameGlobal.playersCount == 2;
 			Achievement achievement;
-			if(AchievementUtil.TryGet(GameGlobal.gameType, playerCount2, out achievement)) {
+			if(AchievementUtil.TryGet(GameGlobal.gameType, is2Player, out achievement)) {
 				AchievementManager.UnlockAchievement(achievement);
 			}
 
-			var achievementMissionAll = playerCount2 ? AchievementUtil.gameTypes2P : AchievementUtil.gameTypes1P;
+			var achievementMissionAll = is2Player ? AchievementUtil.challengeAchievements2P : AchievementUtil.challengeAchievements1P;
 			var hasCompletedAll = true;
 			for(var i = 0; i < achievementMissionAll.Length; i++) {
 				achievement = achievementMissionAll[i];
@@ -188,7 +188,7 @@ public class GameManager : MonoBehaviour {
 				}
 			}
 			if(hasCompletedAll) {
-				AchievementManager.UnlockAchievement(playerCount2 ? Achievement.CHALLENGE_ALL_2P : Achievement.CHALLENGE_ALL);
+				AchievementManager.UnlockAchievement(is2Player ? Achievement.CHALLENGE_ALL_2P : Achievement.CHALLENGE_ALL);
 			}
 		}
 		if(GameGlobal.GetPlayersDistance() >= 21097) {

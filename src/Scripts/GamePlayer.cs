@@ -141,9 +141,9 @@ public class GamePlayer : GameEntity
 		GameGlobal.OnBombExplode -= OnBombExplode;
 
 		// move far away from focus for a while
-		Vector3 shit = GetPosition();
-		shit.y = -1000;
-		SetPosition(shit);
+		Vector3 position = GetPosition();
+		position.y = -1000;
+		SetPosition(position);
 
 		if (null != OnPlayerDeath)
 			OnPlayerDeath.Invoke();

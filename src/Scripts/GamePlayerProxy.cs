@@ -22,8 +22,8 @@ public class GamePlayerProxy : MonoBehaviour
 		{
 			// get information about which player is going faster
 			// then update local variables
-			p1s = false;
-			p2s = false;
+			isP1Slowed = false;
+			isP2Slowed = false;
 			GamePlayer player1 = GameGlobal.player1;
 			GamePlayer player2 = GameGlobal.player2;
 			bool isP1Idle = (!player1.enabled || 0 == player1.velocity.x);
@@ -52,12 +52,12 @@ public class GamePlayerProxy : MonoBehaviour
 					if (p1x > p2x + zone)
 					{
 						player1.velocity.x = (player1.velocity.x * 1f) - ((Time.deltaTime) * rate);
-						p1s = true;
+						isP1Slowed = true;
 					}
 					else if (p2x > p1x + zone)
 					{
 						player2.velocity.x = (player2.velocity.x * 1f) - ((Time.deltaTime) * rate);
-						p2s = true;
+						isP2Slowed = true;
 					}
 				}
 
@@ -78,14 +78,14 @@ public class GamePlayerProxy : MonoBehaviour
 
 		GamePlayer player1 = GameGlobal.player1;
 		GamePlayer player2 = GameGlobal.player2;
-		if (p1s)
+		if (isP1Slowed)
 		{
 			if (player1.GetPosition().x < player2.GetPosition().x + zone)
 			{
 				player1.velocity = player2.velocity;
 			}
 		}
-		else if (p2s)
+		else if (isP2Slowed)
 		{
 			if (player2.GetPosition().x < player1.GetPosition().x + zone)
 			{
@@ -109,6 +109,6 @@ public class GamePlayerProxy : MonoBehaviour
 
 	private const float zone = 48;
 	private const float rate = 45;
-	private bool p1s;
-	private bool p2s;
+	private bool isP1Slowed;
+	private bool isP2Slowed;
 }

@@ -5,7 +5,7 @@ public class MenuInGame : Menu
 	int lastScreenWidth = -1;
 	int lastScreenHeight = -1;
 	
-	UICamera newUICamera;
+	UICamera uiCamera;
 	UIWidget pauseButtonWidget;
 	
 	public UILabel player1Score;
@@ -169,14 +169,14 @@ public class MenuInGame : Menu
 			lastScreenWidth = Screen.width;
 			lastScreenHeight = Screen.height;
 			
-			if(newUICamera == null)
+			if(uiCamera == null)
 			{
-				newUICamera = FindObjectOfType<UICamera>();
+				uiCamera = FindObjectOfType<UICamera>();
 			}
 			
 			Vector3[] corners = pauseButtonWidget.worldCorners;
-			Vector3 worldTopLeft = newUICamera.camera.WorldToScreenPoint(corners[1]);
-			Vector3 worldBottomRight = newUICamera.camera.WorldToScreenPoint(corners[3]);
+			Vector3 worldTopLeft = uiCamera.camera.WorldToScreenPoint(corners[1]);
+			Vector3 worldBottomRight = uiCamera.camera.WorldToScreenPoint(corners[3]);
 			
 			GameGlobal.pauseButtonScreenRect.Set(worldTopLeft.x, worldBottomRight.y,
 			                                     worldBottomRight.x - worldTopLeft.x, worldTopLeft.y - worldBottomRight.y);

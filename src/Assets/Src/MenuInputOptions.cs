@@ -39,7 +39,7 @@ public class MenuInputOptions : Menu
 	bool assignedKey;
 	KeyCode detectedKey;
 
-	UICamera newUICamera;
+	UICamera uiCamera;
 
 	public override void OnBackPressed ()
 	{
@@ -420,16 +420,16 @@ public class MenuInputOptions : Menu
 
 	void EnableScreen(bool enabled)
 	{
-		if(newUICamera == null)
+		if(uiCamera == null)
 		{
-			newUICamera = FindObjectOfType<UICamera>();
+			uiCamera = FindObjectOfType<UICamera>();
 		}
-		if(newUICamera != null)
+		if(uiCamera != null)
 		{
-			newUICamera.useMouse = enabled;
-			newUICamera.useTouch = enabled;
-			newUICamera.useKeyboard = enabled;
-			newUICamera.useController = enabled;
+			uiCamera.useMouse = enabled;
+			uiCamera.useTouch = enabled;
+			uiCamera.useKeyboard = enabled;
+			uiCamera.useController = enabled;
 		}
 		selectPanel.gameObject.SetActive(!enabled);
 	}

@@ -69,11 +69,11 @@ public class GameDebrisEmitter : MonoBehaviour
 
         for (int i = 0; i < debris.Length; ++i)
         {
-            GameObject gameObject = debrisPrefab.InstantiateVariant();
-            gameObject.transform.parent = xform;
-            Debris particle = gameObject.AddComponent<Debris>();
+            GameObject debrisObject = debrisPrefab.InstantiateVariant();
+            debrisObject.transform.parent = xform;
+            Debris particle = debrisObject.AddComponent<Debris>();
             debris[i] = particle;
-            gameObject.SetActive(false);
+            debrisObject.SetActive(false);
         }
 
         enabled = false;

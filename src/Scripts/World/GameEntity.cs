@@ -47,34 +47,33 @@ public class GameEntity : MonoBehaviour
 		Vector3 position = objTransform.localPosition;
 		
 		// integrate angular components
-		float velocity1 = 0f;
-		velocity1 = CalcVelocity(angularVelocity, angularAcceleration, angularDrag, angularMax, Time.deltaTime);
-		velocity1 = (velocity1 - angularVelocity) / 2f;
-		angularVelocity += velocity1;
+		float velocityStep = CalcVelocity(angularVelocity, angularAcceleration, angularDrag, angularMax, Time.deltaTime);
+		velocityStep = (velocityStep - angularVelocity) / 2f;
+		angularVelocity += velocityStep;
 		angle = (angle + angularVelocity * Time.deltaTime) % 360f;
-		angularVelocity += velocity1;
+		angularVelocity += velocityStep;
 		
 		// horizontal
-		velocity1 = CalcVelocity(velocity.x, acceleration.x, drag.x, velocityMax.x, Time.deltaTime);
-		velocity1 = (velocity1 - velocity.x) / 2f;
-		velocity.x += velocity1;
+		velocityStep = CalcVelocity(velocity.x, acceleration.x, drag.x, velocityMax.x, Time.deltaTime);
+		velocityStep = (velocityStep - velocity.x) / 2f;
+		velocity.x += velocityStep;
 		position.x += velocity.x * Time.deltaTime;
-		velocity.x += velocity1;
+		velocity.x += velocityStep;
 		// vertical
-		velocity1 = CalcVelocity(velocity.y, acceleration.y, drag.y, Mathf.Abs(velocityMax.y), Time.deltaTime);
-		velocity1 = (velocity1 - velocity.y) / 2f;
-		velocity.y += velocity1;
+		velocityStep = CalcVelocity(velocity.y, acceleration.y, drag.y, Mathf.Abs(velocityMax.y), Time.deltaTime);
+		velocityStep = (velocityStep - velocity.y) / 2f;
+		velocity.y += velocityStep;
 		position.y += velocity.y * Time.deltaTime;
-		velocity.y += velocity1;
+		velocity.y += velocityStep;
 
 		if (velocity.z != 0f)
 		{
 			// depth
-			velocity1 = CalcVelocity(velocity.z, acceleration.z, drag.z, velocityMax.z, Time.deltaTime);
-			velocity1 = (velocity1 - velocity.z) / 2f;
-			velocity.z += velocity1;
+			velocityStep = CalcVelocity(velocity.z, acceleration.z, drag.z, velocityMax.z, Time.deltaTime);
+			velocityStep = (velocityStep - velocity.z) / 2f;
+			velocity.z += velocityStep;
 			position.z += velocity.z * Time.deltaTime;
-			velocity.z += velocity1;
+			velocity.z += velocityStep;
 		}
 
 		objTransform.localPosition = position;

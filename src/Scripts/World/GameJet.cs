@@ -25,13 +25,13 @@ public class GameJet : GameEntity
 		timeElapsed += Time.deltaTime;
 		if (timeElapsed > timeToSpawn)
 		{
-			Vector3 xform = GetPosition();
+			Vector3 position = GetPosition();
 
             GamePlayer player = GameGlobal.GetPlayerInLead();
-            xform.x = player.GetPosition().x + GameGlobal.camera.GetFovSizeHorz();
+            position.x = player.GetPosition().x + GameGlobal.camera.GetFovSizeHorz();
 
-			xform.y = GameGlobal.camera.GetFovSizeVert() / 2.0f + scroller.size.y + UnityEngine.Random.Range(0, 200);
-			scroller.SetPosition2D(xform);
+			position.y = GameGlobal.camera.GetFovSizeVert() / 2.0f + scroller.size.y + UnityEngine.Random.Range(0, 200);
+			scroller.SetPosition2D(position);
 
 			GameGlobal.camera.Shake(1.5f, 0.02f);
 			GameGlobal.soundManager.PlaySound(flyby);

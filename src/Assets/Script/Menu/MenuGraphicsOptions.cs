@@ -28,7 +28,7 @@ public class MenuGraphicsOptions : Menu
         fullscreenToggle.value = GameGlobal.fullscreen;
 
         // Set anti-aliasing level
-        SetAntiAliasingLevel();
+        RefreshAntiAliasingLabel();
 
         // Add listeners
         EventDelegate.Add(antiAliasingButton.onClick, OnAntiAliasingButton);
@@ -77,7 +77,7 @@ public class MenuGraphicsOptions : Menu
         SaveManager.Set("pref_anti_aliasing", QualitySettings.antiAliasing, true);
 
         // Change label
-        SetAntiAliasingLevel();
+        RefreshAntiAliasingLabel();
     }
 
     public void OnFullscreenToggle()
@@ -88,7 +88,7 @@ public class MenuGraphicsOptions : Menu
         PlayerPrefs.SetInt("pref_fullscreen", fullscreenToggle.value ? 1 : 0);
     }
 
-    private void SetAntiAliasingLevel()
+    private void RefreshAntiAliasingLabel()
     {
         if (QualitySettings.antiAliasing == 0)
         {
