@@ -20,7 +20,6 @@ public class GameSequenceCollapse : GameSequenceBuilding
 
 	protected override void OnSetPost()
 	{
-		float tileSize = 16;
 		float t = Mathf.Min( size.x / 2, size.y - tileSize );
 		position.y -= (int)( t / tileSize ) * tileSize;
 		size.y -= position.y;

@@ -52,18 +52,18 @@ public class GameSequenceHallway : GameSequenceBuilding
         base.OnSet();
 
         sizeUpper = Size;
-        sizeUpper.y = 480f - hallwayHeightTiles * 16f - sizeUpper.y;
+        sizeUpper.y = 480f - hallwayHeightTiles * tileSize - sizeUpper.y;
 
-        AddSide(sideLeftTopPrefab, new Vector3(0f, hallwayHeightTiles * 16f, 0f));
-        AddSide(sideRightTopPrefab, new Vector3(sizeUpper.x, hallwayHeightTiles * 16f, 0f));
+        AddSide(sideLeftTopPrefab, new Vector3(0f, hallwayHeightTiles * tileSize, 0f));
+        AddSide(sideRightTopPrefab, new Vector3(sizeUpper.x, hallwayHeightTiles * tileSize, 0f));
 
         buildingHallway.upperOffsetYTiles = hallwayHeightTiles;
-        buildingHallway.upperSizeYTiles = Mathf.RoundToInt(sizeUpper.y / 16f);
+        buildingHallway.upperSizeYTiles = Mathf.RoundToInt(sizeUpper.y / tileSize);
 
         boxColliderTop.size = new Vector2(sizeUpper.x, sizeUpper.y + 480f);
-        boxColliderTop.center = new Vector2(boxColliderTop.size.x / 2f, boxColliderTop.size.y / 2f + hallwayHeightTiles * 16f);
+        boxColliderTop.center = new Vector2(boxColliderTop.size.x / 2f, boxColliderTop.size.y / 2f + hallwayHeightTiles * tileSize);
 
-        Vector3 windowPosition = new Vector3(Position.x + 1, Position.y + hallwayHeightTiles * 16f, 0);
+        Vector3 windowPosition = new Vector3(Position.x + 1, Position.y + hallwayHeightTiles * tileSize, 0);
         ComponentPool<GameWindow>.Reference window = hallWindows.Retrieve();
         window.component.Reset(windowPosition, hallwayHeightTiles);
         windowPosition.x = Position.x + Size.x - window.component.windowModelPrefabs[4].size.x - 1;
@@ -151,7 +151,7 @@ public class GameSequenceHallway : GameSequenceBuilding
         {
             base.OnSet();
             
-            int maximum = (int)((width / 16f - 3f) / 4f);
+            int maximum = (int)((width / tileSize - 3f) / 4f);
 
             for (int i = 1; i < maximum; i++)
             {
@@ -188,11 +188,11 @@ public class GameSequenceHallway : GameSequenceBuilding
         {
             base.FillColumnCap(column, position, isStart, wallPool, roofPool);
             column.Add(isStart ? hallLeft : hallRight, new Vector3(position.x, 32f, 32f));
-            column.Add(isStart ? hallCeilingLeft : hallCeilingRight, new Vector3(position.x, upperOffsetYTiles * 16f));
+            column.Add(isStart ? hallCeilingLeft : hallCeilingRight, new Vector3(position.x, upperOffsetYTiles * tileSize));
 
             for (int i = 0; i < upperSizeYTiles; ++i)
             {
-                position.y = (i + upperOffsetYTiles + 1) * 16f;
+                position.y = (i + upperOffsetYTiles + 1) * tileSize;
                 column.Add(wallPool, position);
             }
         }
@@ -201,11 +201,11 @@ public class GameSequenceHallway : GameSequenceBuilding
         {
             base.FillColumn(column, position, wallPool, windowPool, roofPool);
             column.Add(hallMiddle, new Vector3(position.x, 32f, 32f));
-            column.Add(hallCeilingMiddle, new Vector3(position.x, upperOffsetYTiles * 16f));
+            column.Add(hallCeilingMiddle, new Vector3(position.x, upperOffsetYTiles * tileSize));
 
             for (int i = 0; i < upperSizeYTiles; ++i)
             {
-                position.y = (i + upperOffsetYTiles + 1) * 16f;
+                position.y = (i + upperOffsetYTiles + 1) * tileSize;
                 column.Add((i % 2 == 0) ? wallPool : windowPool, position);
             }
         }

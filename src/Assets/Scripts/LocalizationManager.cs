@@ -60,8 +60,7 @@ public class LocalizationManager
 	
 		if (HasString(id))
 		{
-			Dictionary<string, string> languageStringsCurrent = languageStrings[currentLanguage];
-			return languageStringsCurrent[id];
+			return languageStrings[currentLanguage][id];
 		}
 		
 		return id;

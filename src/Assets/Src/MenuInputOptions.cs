@@ -58,7 +58,7 @@ public class MenuInputOptions : Menu
 		{
 			for(int i = 0; i < JOYPAD_BUTTON_COUNT; ++i)
 			{
-				joypadKeyCodes[j * JOYPAD_BUTTON_COUNT + i] = (KeyCode)(0);
+				joypadKeyCodes[j * JOYPAD_BUTTON_COUNT + i] = KeyCode.None;
 				try
 				{
 					joypadKeyCodes[j * JOYPAD_BUTTON_COUNT + i] = (KeyCode)System.Enum.Parse(typeof(KeyCode), string.Format("Joystick{0}Button{1}", j + 1, i));
@@ -122,7 +122,7 @@ public class MenuInputOptions : Menu
 					// Reset the other player's input if it is the same as this one of same type
 					if(GameGlobal.player2KeyboardJump == detectedKey)
 					{
-						GameGlobal.player2KeyboardJump = (KeyCode)0;
+						GameGlobal.player2KeyboardJump = KeyCode.None;
 						SaveManager.Set(SAVE_KEYBOARD_PLAYER2, GameGlobal.player2KeyboardJump);
 						SetKeyboardText(p2Keyboard, GameGlobal.player2KeyboardJump);
 					}
@@ -130,11 +130,11 @@ public class MenuInputOptions : Menu
 					// Reset other buttons if they are the same as this one
 					if(GameGlobal.player1KeyboardAltJump == detectedKey)
 					{
-						GameGlobal.player1KeyboardAltJump = (KeyCode)0;
+						GameGlobal.player1KeyboardAltJump = KeyCode.None;
 					}
 					if(GameGlobal.player2KeyboardAltJump == detectedKey)
 					{
-						GameGlobal.player2KeyboardAltJump = (KeyCode)0;
+						GameGlobal.player2KeyboardAltJump = KeyCode.None;
 					}
 
 					SetKeyboardText(p1Keyboard, detectedKey);
@@ -147,7 +147,7 @@ public class MenuInputOptions : Menu
 					// Reset the other player's input if it is the same as this one of same type
 					if(GameGlobal.player1KeyboardJump == detectedKey)
 					{
-						GameGlobal.player1KeyboardJump = (KeyCode)0;
+						GameGlobal.player1KeyboardJump = KeyCode.None;
 						SaveManager.Set(SAVE_KEYBOARD_PLAYER1, GameGlobal.player1KeyboardJump);
 						SetKeyboardText(p1Keyboard, GameGlobal.player1KeyboardJump);
 					}
@@ -155,11 +155,11 @@ public class MenuInputOptions : Menu
 					// Reset other buttons if they are the same as this one
 					if(GameGlobal.player1KeyboardAltJump == detectedKey)
 					{
-						GameGlobal.player1KeyboardAltJump = (KeyCode)0;
+						GameGlobal.player1KeyboardAltJump = KeyCode.None;
 					}
 					if(GameGlobal.player2KeyboardAltJump == detectedKey)
 					{
-						GameGlobal.player2KeyboardAltJump = (KeyCode)0;
+						GameGlobal.player2KeyboardAltJump = KeyCode.None;
 					}
 
 					SetKeyboardText(p2Keyboard, detectedKey);
@@ -214,7 +214,7 @@ public class MenuInputOptions : Menu
 				if(!assigned)
 				{
 					bool found = false;
-					KeyCode key = 0;
+					KeyCode key = KeyCode.None;
 
 					for(int i = 0; i < joypadKeyCodes.Length; ++i)
 					{
@@ -236,14 +236,14 @@ public class MenuInputOptions : Menu
 							// Reset the other player's input if it is the same as this one of same type
 							if(GameGlobal.player2ControllerJump == key)
 							{
-								GameGlobal.player2ControllerJump = (KeyCode)0;
+								GameGlobal.player2ControllerJump = KeyCode.None;
 								SaveManager.Set(SAVE_JOYPAD_PLAYER2, GameGlobal.player2ControllerJump);
 								SetJoypadText(p2Controller, GameGlobal.player2ControllerJump);
 							}
 
 							if(GameGlobal.player1ControllerPause == key)
 							{
-								GameGlobal.player1ControllerPause = 0;
+								GameGlobal.player1ControllerPause = KeyCode.None;
 							}
 							else
 							{
@@ -252,7 +252,7 @@ public class MenuInputOptions : Menu
 							
 							if(GameGlobal.player2ControllerPause == key)
 							{
-								GameGlobal.player2ControllerPause = 0;
+								GameGlobal.player2ControllerPause = KeyCode.None;
 							}
 							else
 							{
@@ -269,14 +269,14 @@ public class MenuInputOptions : Menu
 							// Reset the other player's input if it is the same as this one of same type
 							if(GameGlobal.player1ControllerJump == key)
 							{
-								GameGlobal.player1ControllerJump = (KeyCode)0;
+								GameGlobal.player1ControllerJump = KeyCode.None;
 								SaveManager.Set(SAVE_JOYPAD_PLAYER1, GameGlobal.player1ControllerJump);
 								SetJoypadText(p1Controller, GameGlobal.player1ControllerJump);
 							}
 							
 							if(GameGlobal.player1ControllerPause == key)
 							{
-								GameGlobal.player1ControllerPause = 0;
+								GameGlobal.player1ControllerPause = KeyCode.None;
 							}
 							else
 							{
@@ -284,7 +284,7 @@ public class MenuInputOptions : Menu
 							}
 							if(GameGlobal.player2ControllerPause == key)
 							{
-								GameGlobal.player2ControllerPause = 0;
+								GameGlobal.player2ControllerPause = KeyCode.None;
 							}
 							else
 							{
@@ -453,7 +453,7 @@ public class MenuInputOptions : Menu
 	
 	void SetJoypadText(UILabel label, KeyCode joypadButton)
 	{
-		if(joypadButton == (KeyCode)(0))
+		if(joypadButton == KeyCode.None)
 		{
 			label.text = joypadButton.ToString();
 		}

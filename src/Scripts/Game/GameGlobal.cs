@@ -260,7 +260,7 @@ public class GameGlobal
 						{
 							if (!pauseButtonScreenRect.Contains(touch.position))
 							{
-								if (touch.position.x < ((float)Screen.width * 0.5f))
+								if (touch.position.x < (Screen.width * 0.5f))
 								{
 									isJumping = true;
 									if (isJumping && !schemeSet)
@@ -335,7 +335,7 @@ public class GameGlobal
 						{
 							if (!pauseButtonScreenRect.Contains(touch.position))
 							{
-								if (touch.position.x >= ((float)Screen.width * 0.5f))
+								if (touch.position.x >= (Screen.width * 0.5f))
 								{
 									isJumping = true;
 									if (isJumping && !schemeSet)

@@ -58,7 +58,7 @@ public class MenuOptions : Menu
         UITweener[] optionsTweens = optionsPanel.GetComponents<UITweener>();
         for( int a = 0; a < optionsTweens.Length; a++ )
         {
-            if( optionsTweens[a].tweenGroup == 1 )
+            if( optionsTweens[a].tweenGroup == TweenGroupIn )
             {
                 optionsPanelInTweener = optionsTweens[a];
 
@@ -69,7 +69,7 @@ public class MenuOptions : Menu
         optionsTweens = backButton.GetComponents<UITweener>();
         for( int a = 0; a < optionsTweens.Length; a++ )
         {
-            if( optionsTweens[a].tweenGroup == 1 )
+            if( optionsTweens[a].tweenGroup == TweenGroupIn )
             {
                 backTweener = optionsTweens[a];
 

@@ -61,7 +61,7 @@ public class MenuAudioOptions : Menu
     public void OnMusicChanged()
     {
         // Cycle music
-        GameGlobal.currentMusic = (GameGlobal.currentMusic + 1) % 4;
+        GameGlobal.currentMusic = (GameGlobal.currentMusic + 1) % GameGlobal.MUSIC_TRACK_COUNT;
 
         // Cache the value to PlayerPref storage
         SaveManager.Set("pref_music", GameGlobal.currentMusic);
@@ -119,13 +119,13 @@ public class MenuAudioOptions : Menu
     {
         switch (GameGlobal.currentMusic)
         {
-            case 2:
+            case GameGlobal.MUSIC_DARING_ESCAPE:
                 musicLabel.text = LocalizationManager.GetString("@nowplaying_daringescape");
                 break;
-            case 0:
+            case GameGlobal.MUSIC_MACH_RUNNER:
                 musicLabel.text = LocalizationManager.GetString("@nowplaying_machrunner");
                 break;
-            case 3:
+            case GameGlobal.MUSIC_MEGA_RANABALT:
                 musicLabel.text = LocalizationManager.GetString("@nowplaying_megaranabalt");
                 break;
             default:

@@ -86,8 +86,8 @@ public class MenuCity : Menu
 
     public void OnPlayPressed()
     {
-        mapSlideIn.tweenGroup = 1;
-        mapSlideOut.tweenGroup = 2;
+        mapSlideIn.tweenGroup = TweenGroupIn;
+        mapSlideOut.tweenGroup = TweenGroupOut;
 
         for (int i = 0; i < navSlideIn.Length; ++i)
         {
@@ -108,15 +108,15 @@ public class MenuCity : Menu
         {
             UITweener[] tweeners = map.GetComponents<TweenPosition>();
 
-            mapSlideIn = Array.Find(tweeners, t => 1 == t.tweenGroup);
+            mapSlideIn = Array.Find(tweeners, t => TweenGroupIn == t.tweenGroup);
             mapSlideIn.enabled = false;
 
-            mapSlideOut = Array.Find(tweeners, t => 2 == t.tweenGroup);
+            mapSlideOut = Array.Find(tweeners, t => TweenGroupOut == t.tweenGroup);
             mapSlideOut.enabled = false;
 
             UITweener[] allTweeners = GetComponentsInChildren<UITweener>(true);
 
-            navSlideIn = Array.FindAll(allTweeners, t => t.tweenGroup == 1 && t.gameObject != map);
+            navSlideIn = Array.FindAll(allTweeners, t => t.tweenGroup == TweenGroupIn && t.gameObject != map);
         }
 
         // If we have come back from the game, then set the game type info

@@ -66,12 +66,12 @@ public class MenuGameOver : Menu
     protected override void OnStart()
     {
         UITweener[] bgTweens = epitaphBackground.GetComponents<UITweener>();
-        epitaphBackgroundIntro = Array.Find(bgTweens, t => 1 == t.tweenGroup);
-        epitaphBackgroundOutro = Array.Find(bgTweens, t => 2 == t.tweenGroup);
+        epitaphBackgroundIntro = Array.Find(bgTweens, t => TweenGroupIn == t.tweenGroup);
+        epitaphBackgroundOutro = Array.Find(bgTweens, t => TweenGroupOut == t.tweenGroup);
 
         UITweener[] contentTweens = gameOverContent.GetComponents<UITweener>();
-        gameOverContentIntro = Array.Find(contentTweens, t => 1 == t.tweenGroup);
-        gameOverContentOutro = Array.Find(contentTweens, t => 2 == t.tweenGroup);
+        gameOverContentIntro = Array.Find(contentTweens, t => TweenGroupIn == t.tweenGroup);
+        gameOverContentOutro = Array.Find(contentTweens, t => TweenGroupOut == t.tweenGroup);
     }
 
     protected override void OnEnter(Menu source, int data)
@@ -191,9 +191,9 @@ public class MenuGameOver : Menu
 
     private void EnableGameOverAnimation(bool enabled)
     {
-        epitaphBackgroundIntro.tweenGroup = enabled ? 1 : -1;
-        epitaphBackgroundOutro.tweenGroup = enabled ? 2 : -2;
-        gameOverContentIntro.tweenGroup = enabled ? 1 : -1;
-        gameOverContentOutro.tweenGroup = enabled ? 2 : -2;
+        epitaphBackgroundIntro.tweenGroup = enabled ? TweenGroupIn : -1;
+        epitaphBackgroundOutro.tweenGroup = enabled ? TweenGroupOut : -2;
+        gameOverContentIntro.tweenGroup = enabled ? TweenGroupIn : -1;
+        gameOverContentOutro.tweenGroup = enabled ? TweenGroupOut : -2;
     }
 }

@@ -60,8 +60,8 @@ public class MenuGamePause : Menu
     {
         UITweener[] tweens = pausedGraphic.GetComponents<UITweener>();
 
-        pausedGraphicIntro = Array.Find(tweens, t => 1 == t.tweenGroup);
-        pausedGraphicOutro = Array.Find(tweens, t => 2 == t.tweenGroup);
+        pausedGraphicIntro = Array.Find(tweens, t => TweenGroupIn == t.tweenGroup);
+        pausedGraphicOutro = Array.Find(tweens, t => TweenGroupOut == t.tweenGroup);
     }
 
     protected override void OnUpdate()
@@ -77,7 +77,7 @@ public class MenuGamePause : Menu
 
     private void EnablePauseAnimation(bool enabled)
     {
-        pausedGraphicIntro.tweenGroup = enabled ? 1 : -1;
-        pausedGraphicOutro.tweenGroup = enabled ? 2 : -2;
+        pausedGraphicIntro.tweenGroup = enabled ? TweenGroupIn : -1;
+        pausedGraphicOutro.tweenGroup = enabled ? TweenGroupOut : -2;
     }
 }
