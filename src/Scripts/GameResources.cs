@@ -23,7 +23,7 @@ public sealed class GameResources : MonoBehaviour
 			gameManager.CreateResourcePools(this);
 
 			sw.Stop();
-			UnityEngine.Debug.Log("Creating pools took (ms) : " + sw.Elapsed.Milliseconds);
+			UnityEngine.Debug.Log("Creating pools took (ms) : " + sw.ElapsedMilliseconds);
 		}
 	}
 

@@ -101,12 +101,12 @@ public class MusicManager : MonoBehaviour
 
     public void Pause()
     {
-        requestPause = true;
+        requestPause = ( currentMusicState != MusicState.Paused );
     }
 
     public void Resume()
     {
-        requestPause = true;
+        requestPause = ( currentMusicState == MusicState.Paused );
     }
 
     public void Stop()

@@ -211,7 +211,7 @@ namespace Steamworks
 		}
 	}
 
-	// A handler for one kind of callback; every one created is called
+	// A handler for one kind of callback; every one created is called until it is disposed
 	public sealed class Callback<T> where T : struct
 	{
 		public delegate void DispatchDelegate(T param);
@@ -233,6 +233,11 @@ namespace Steamworks
 		internal void Dispatch(T param)
 		{
 			m_Func(param);
+		}
+
+		public void Dispose()
+		{
+			SteamAPI.callbacks.Remove(this);
 		}
 	}
 

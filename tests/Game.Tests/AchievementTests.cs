@@ -145,6 +145,9 @@ public class AchievementTests : IDisposable
 		AchievementManager.OnAchievementUnlocked onUnlocked = (achievement, popup) => unlocked.Add(achievement);
 		AchievementManager.onAchievementUnlocked += onUnlocked;
 		SocialManager social = new GameObject("social").AddComponent<SocialManager>();
+		// Switched off and on again, it still handles each Steam callback once
+		social.enabled = false;
+		social.enabled = true;
 
 		AchievementManager.UnlockAchievement(Achievement.ENTERHALLWAY);
 		bool unlockedBeforeStats = Achievement.ENTERHALLWAY.IsUnlocked();

@@ -118,5 +118,16 @@ public class AudioTests : IDisposable
 		Run(1);
 		AudioSource menu = Array.Find(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying);
 		Assert.Equal(0.4f, menu.volume);
+
+		// Resume only plays on what Pause stopped
+		music.Resume();
+		Run(1);
+		Assert.Equal(new[] { "menu" }, Playing());
+		music.Pause();
+		Run(1);
+		Assert.Empty(Playing());
+		music.Resume();
+		Run(1);
+		Assert.Equal(new[] { "menu" }, Playing());
 	}
 }

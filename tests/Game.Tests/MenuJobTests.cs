@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -255,5 +256,20 @@ public class MenuJobTests
 		List<string> screens = game.Run(GameProcess.ToCity + "click Legs\nscreen\nclick Options\nwait 30\nclick Graphics\nwait 5\nscreen\n");
 		Assert.Equal("Legs", GameProcess.Label(screens[0], "GameTypeName"));
 		Assert.Equal("Fullscreen", GameProcess.Label(screens[1], "FullscreenLabel"));
+
+		// A strings file that holds no strings is no language either
+		string french = Path.Combine(AppContext.BaseDirectory, "Resources", "Strings", "French");
+		Directory.CreateDirectory(french);
+		File.WriteAllText(Path.Combine(french, "strings.xml"), "<strings/>");
+		try
+		{
+			game.language = "fr_FR.UTF-8";
+			screens = game.Run(GameProcess.ToCity + "click Legs\nscreen\n");
+		}
+		finally
+		{
+			Directory.Delete(french, true);
+		}
+		Assert.Equal("Legs", GameProcess.Label(screens[0], "GameTypeName"));
 	}
 }

@@ -86,7 +86,7 @@ public class PlayJobTests
 	{
 		using GameProcess game = new GameProcess();
 		List<string> screens = game.Run(GameProcess.ToCity + "click Play\nwait 500\nscreen\nclick Retry\nwait 40\nscreen\nwait 500\n" +
-			"click GameOverQuit\nwait 40\nscreen\nclick 1P\nclick Origin\nscreen\n");
+			"click GameOverQuit\nwait 40\nscreen\nclick 1P\nscreen\nclick 2P\nscreen\n");
 
 		Assert.Contains("menu: MenuGameOver", screens[0]);
 		int distance = GameProcess.Metres(screens[0], "Score");
@@ -96,6 +96,7 @@ public class PlayJobTests
 		Assert.Contains("menu: MenuCity", screens[2]);
 		Assert.Equal(distance + "m", GameProcess.Label(screens[2], "GameTypeScore"));
 		Assert.Equal("0m", GameProcess.Label(screens[3], "GameTypeScore"));
+		Assert.Equal(distance + "m", GameProcess.Label(screens[4], "GameTypeScore"));
 
 		screens = game.Run(GameProcess.ToCity + "screen\n");
 		Assert.Equal(distance + "m", GameProcess.Label(screens[0], "GameTypeScore"));

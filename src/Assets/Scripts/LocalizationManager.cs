@@ -109,7 +109,7 @@ public class LocalizationManager
 			{
 				string language = currentSystemLanguage.ToString();
 				
-				if (languageStrings.ContainsKey(language))
+				if (languageStrings.ContainsKey(language) && languageStrings[language].Count > 0)
 				{
 					currentLanguage = language;
 				}

@@ -60,7 +60,7 @@ public class MenuSplash : Menu
 
     IEnumerator StartMusic()
     {
-        while (!gameGlobalLoaded && !canStartMusic)
+        while (!gameGlobalLoaded || !canStartMusic)
             yield return 0;
 
         GameGlobal.musicManager.PlayMenuTrack(GameGlobal.currentMusic);

@@ -57,7 +57,7 @@ public class GameDove : GameEntity
         }
 
         velocity.z = -(velocity.y * 3);
-        acceleration.z = (acceleration.x * 3);
+        acceleration.z = (acceleration.y * 3);
     }
 
     private void LateUpdate()

@@ -76,12 +76,14 @@ public class MenuCity : Menu
     {
         GameGlobal.playersCount = 2;
         UpdatePlayersButtons();
+        SetGameInfo(GameGlobal.gameType);
     }
 
     public void On2Player()
     {
         GameGlobal.playersCount = 1;
         UpdatePlayersButtons();
+        SetGameInfo(GameGlobal.gameType);
     }
 
     public void OnPlayPressed()

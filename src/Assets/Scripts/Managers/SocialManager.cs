@@ -111,6 +111,9 @@ public class SocialManager : MonoBehaviour {
 		AchievementManager.onPerformUnlockAchievement -= UnlockAchievement;
 		LeaderboardsManager.onPerformRequestScores -= RequestScores;
 		LeaderboardsManager.onPerformSubmitScore -= SubmitScore;
+		steamUserStatsReceivedCallback.Dispose();
+		steamUserStatsStoredCallback.Dispose();
+		steamUserAchievementStoredCallback.Dispose();
 	}
 	
 	void Update() {
